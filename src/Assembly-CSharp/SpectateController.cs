@@ -1,0 +1,56 @@
+using Assets.Code.Generic;
+using Assets.Code.UI.Settings;
+using UnityEngine;
+
+public class SpectateController : MonoBehaviour
+{
+
+	public bool SmoothPosition = true;
+
+	private Vector3 targetPosiion;
+
+	private Quaternion targetRotation = Quaternion.identity;
+
+	private void Start()
+	{
+		targetRotation = base.transform.rotation;
+		targetPosiion = base.transform.position;
+		GetComponent<UnityStandardAssets.ImageEffects.DepthOfField>().focalTransform = null;
+	}
+
+	private void Update()
+	{
+		if (true != Assets.Code.UI.PlaytimeMenu.STATE)
+		{
+			return;
+		}
+		Quaternion rhs = Quaternion.Euler(new Vector3(0f - Input.GetAxis("Mouse Y"), Input.GetAxis("Mouse X"), 0f));
+		Quaternion quaternion = base.transform.rotation;
+		targetRotation *= rhs;
+		Vector3 eulerAngles = targetRotation.eulerAngles;
+		eulerAngles.z = 0f;
+		targetRotation = Quaternion.Lerp(targetRotation, Quaternion.Euler(eulerAngles), Time.deltaTime);
+		base.transform.rotation = Quaternion.Lerp(quaternion, targetRotation, Time.deltaTime * 3f);
+		if (Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Forward)))
+		{
+			targetPosiion += base.transform.forward * Time.deltaTime * (float)((!Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint))) ? 1 : 3) * 2f;
+		}
+		if (Input.GetKey(KeyCode.A))
+		{
+			targetPosiion += base.transform.right * Time.deltaTime * (float)((!Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint))) ? 1 : 3) * -2f;
+		}
+		if (Input.GetKey(KeyCode.D))
+		{
+			targetPosiion += base.transform.right * Time.deltaTime * (float)((!Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint))) ? 1 : 3) * 2f;
+		}
+		if (Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Backward)) && !Monosingleton<Assets.Code.GameLogic.Net.Player>.Exists)
+		{
+			targetPosiion += base.transform.forward * -1f * Time.deltaTime * 2f;
+		}
+		if (Input.GetKeyDown(KeyCode.F1))
+		{
+			SmoothPosition = !SmoothPosition;
+		}
+		base.transform.position = Vector3.Lerp(base.transform.position, targetPosiion, SmoothPosition ? Time.deltaTime : 1f);
+	}
+}

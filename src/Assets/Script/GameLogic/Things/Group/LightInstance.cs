@@ -1,0 +1,13 @@
+using Assets.Code.GameLogic.UI.Settings;
+using UnityEngine;
+using Graphics = Assets.Code.GameLogic.UI.Settings.Graphics;
+
+public class LightInstance : MonoBehaviour
+{
+    void Start()
+    {
+        gameObject.SetActive(Graphics.Quality > QualityLevel.Good);
+
+        Graphics.OnQualityChange += (Q) => gameObject.SetActive(Q > QualityLevel.Good);
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Assets.Code.GameLogic.Things.Extensions
+{
+    [ExecuteInEditMode]
+    public class RigidPart : MonoBehaviour
+    {
+
+    }
+}

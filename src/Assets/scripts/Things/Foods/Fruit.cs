@@ -1,0 +1,10 @@
+using Assets.Code.GameLogic.Things.Extensions;
+using UnityEngine;
+using Assets.Code.GameLogic.Things;
+using Assets.Code.GameLogic.Things.Foods;
+using Assets.Code.GameLogic.Net;
+using Assets.Code.Generic;
+
+public class Fruit : Assets.Code.Things.Food {
+    
+}

@@ -1,0 +1,22 @@
+using Assets.Code.Generic;
+using UnityEngine;
+
+public class FishAmountSlider : MonoBehaviour
+{
+    public tk2dSlicedSprite background;
+    public tk2dSlicedSprite Slider;
+    public tk2dTextMesh TextMesh;
+
+    private void Start()
+    {
+        Slider.transform.localPosition = new Vector3(background.dimensions.x * background.scale.x / 20f * Assets.Code.GameLogic.UI.Settings.Gameplay.Instance.FishAmount, 0, 0);
+    }
+
+    private void LateUpdate()
+    {
+        Assets.Code.GameLogic.UI.Settings.Gameplay.Instance.FishAmount = Slider.transform.localPosition.x / (background.dimensions.x * background.scale.x / 20f);
+        Slider.transform.localPosition = new Vector3(background.dimensions.x * background.scale.x / 20f * Assets.Code.GameLogic.UI.Settings.Gameplay.Instance.FishAmount, 0, 0);
+
+        TextMesh.text = (int)(100f * (0.33f + 0.67f * Assets.Code.GameLogic.UI.Settings.Gameplay.Instance.FishAmount)) + "%";
+    }
+}

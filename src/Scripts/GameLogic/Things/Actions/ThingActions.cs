@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Assets.Code.GameLogic.Things.Actions
+{
+    public static class ThingActions
+    {
+        private static Dictionary<ThingAction.Type, ThingAction> dic;
+
+        static ThingActions()
+        {
+            dic = new Dictionary<ThingAction.Type, ThingAction>();
+            var actions = Resources.LoadAll<ThingAction>("ThingActions");
+            foreach (var item in actions)
+            {
+                dic.Add(item._Type, item);
+            }
+        }
+
+        public static ThingAction Spawn(ThingAction.Type t)
+        {
+            var thingaction = dic[t];
+            var go = (Object.Instantiate(thingaction.gameObject) as GameObject).GetComponent<ThingAction>();
+            return go;
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using Assets.Code.Things.Actions;
+using UnityEngine;
+using Assets.Code;
+using Assets.Code.Things;
+using Assets.Code.Generic;
+using Pathfinding;
+using Assets.Code.GameLogic.Maps;
+using Assets.Code.GameLogic.Folders;
+using System;
+using Assets.Code.GameLogic.Net;
+using Assets.Code.GameLogic.Utils.Network;
+using Assets.Code.GameLogic.Generic;
+using Assets.Code.GameLogic.Net.Packets;
+using Assets.Code.Things.Enviroment;
+using Assets.Code.GameLogic.Data;
+using Assets.Code.GameLogic.Things;
+using Assets.Code.GameLogic.Things.Actions;
+using Assets.Code.GameLogic.Things.Enviroment;
+using Assets.Code.GameLogic.Things.Interaction;
+using Energy;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    public class Bibos : Predator
+    {
+        protected override void DealDamage(ActiveThing thing, float damage)
+        {
+            base.DealDamage(thing, damage);
+
+            HelpFriendsPls(thing);
+
+        }
+
+        public override void TakeDamage(float damage, ActiveThing Attacker)
+        {
+            base.TakeDamage(damage, Attacker);
+            HelpFriendsPls(Attacker);
+
+        }
+
+        void HelpFriendsPls(ActiveThing Attacker)
+        {
+
+            if (Group != null && !(Attacker is Shark))
+            foreach(var fish in Group.Fishes)
+            {   
+                if (UnityEngine.Random.Range(0,100) < 50)
+                {
+                    var otherBibosReally = fish as Bibos;
+                    if (otherBibosReally == null || Vector3.Distance(Position, otherBibosReally.Position) > 15 || otherBibosReally.state == State.Killing || otherBibosReally.IsContolledExternaly)
+                         continue;
+                    otherBibosReally.state = State.Killing;
+                    otherBibosReally.TargetToEat = Attacker;
+                }
+                
+            }
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using UnityEngine;
+using Assets.Code;
+using Assets.Code.Generic;
+using Pathfinding;
+using Assets.Code.GameLogic.Maps;
+using Assets.Code.GameLogic.Folders;
+using System;
+using Assets.Code.GameLogic.Net;
+using Assets.Code.GameLogic.Utils.Network;
+using Assets.Code.GameLogic.Generic;
+using Assets.Code.GameLogic.Net.Packets;
+using Assets.Code.Things.Enviroment;
+using Assets.Code.GameLogic.Data;
+using Assets.Code.GameLogic.Things;
+using Assets.Code.GameLogic.Things.Actions;
+using Assets.Code.GameLogic.Things.Enviroment;
+using Assets.Code.GameLogic.Things.Interaction;
+using Energy;
+
+namespace Assets.Code.Things.SpecialFishes
+{
+    public class BigBoss : Fish
+    {
+        public float minFishSize = 1;
+
+        protected override void FindTargetToEat()
+        {
+            if (TargetToEat == null && UnityEngine.Random.Range(0f, 100f) > 95f && Branch != null)
+            {
+                foreach (var thing in Branch.ObjectsVisible)
+                {
+                    if (UnityEngine.Random.Range(0f, 100f) > 90f)
+                        break;
+
+
+                    var thingToOverride = thing;
+
+                    if (thingToOverride != null && thingToOverride != this && thingToOverride is LivingEntity)
+                    {
+                        var fish = thingToOverride as LivingEntity;
+
+                        if (fish.Scale < minFishSize)
+                            continue;
+
+                        TargetToEat = thingToOverride;
+                        break;
+                    }
+
+                }
+            }
+        }
+    }
+
+    public class Blue : Fish
+    {
+    }
+
+}

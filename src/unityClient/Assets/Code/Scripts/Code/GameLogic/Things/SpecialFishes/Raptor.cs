@@ -1,0 +1,57 @@
+using Assets.Code.Things.Actions;
+using UnityEngine;
+using Assets.Code;
+using Assets.Code.Things;
+using Assets.Code.Generic;
+using Pathfinding;
+using Assets.Code.GameLogic.Maps;
+using Assets.Code.GameLogic.Folders;
+using System;
+using Assets.Code.GameLogic.Net;
+using Assets.Code.GameLogic.Utils.Network;
+using Assets.Code.GameLogic.Generic;
+using Assets.Code.GameLogic.Net.Packets;
+using Assets.Code.Things.Enviroment;
+using Assets.Code.GameLogic.Data;
+using Assets.Code.GameLogic.Things;
+using Assets.Code.GameLogic.Things.Actions;
+using Assets.Code.GameLogic.Things.Enviroment;
+using Assets.Code.GameLogic.Things.Interaction;
+using Energy;
+using Assets.Code.GameLogic.Things.SpecialFishes;
+
+namespace Assets.Code.Things.SpecialFishes
+{
+    public class Raptor : Assets.Code.GameLogic.Things.SpecialFishes.Predator
+    {
+        protected override void DealDamage(ActiveThing thing, float damage)
+        {
+            base.DealDamage(thing, damage);
+
+            CallForHelp(thing);
+        }
+
+        public override void TakeDamage(float damage, ActiveThing Attacker)
+        {
+            base.TakeDamage(damage, Attacker);
+            CallForHelp(Attacker);
+        }
+
+        void CallForHelp(ActiveThing thing)
+        {   
+            if (Group != null && !(thing is Shark))
+                foreach (var fish in Group.Fishes)
+                {
+                    if (UnityEngine.Random.Range(0, 100) < 50)
+                    {
+                        var otherRaptorSpy = fish as Raptor;
+                        if (otherRaptorSpy == null || otherRaptorSpy.state == State.Killing || otherRaptorSpy.state == State.StunnedOrSleeping)
+                            continue;
+                        otherRaptorSpy.state = State.Killing;
+                        otherRaptorSpy.TargetToEat = thing;
+                    }
+
+                }
+        }
+    }
+}

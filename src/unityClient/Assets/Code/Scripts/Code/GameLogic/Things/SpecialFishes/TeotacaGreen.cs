@@ -1,0 +1,56 @@
+using Assets.Code.Things.Actions;
+using UnityEngine;
+using Assets.Code;
+using Assets.Code.Things;
+using Assets.Code.Generic;
+using Pathfinding;
+using Assets.Code.GameLogic.Maps;
+using Assets.Code.GameLogic.Folders;
+using System;
+using Assets.Code.GameLogic.Net;
+using Assets.Code.GameLogic.Utils.Network;
+using Assets.Code.GameLogic.Generic;
+using Assets.Code.GameLogic.Net.Packets;
+using Assets.Code.Things.Enviroment;
+using Assets.Code.GameLogic.Data;
+using Assets.Code.GameLogic.Things;
+using Assets.Code.GameLogic.Things.Actions;
+using Assets.Code.GameLogic.Things.Enviroment;
+using Assets.Code.GameLogic.Things.Interaction;
+using Energy;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    public class TeotacaGreen : Predator
+    {
+        protected override void DealDamage(ActiveThing thing, float damage)
+        {
+            base.DealDamage(thing, damage);
+
+            CallForHelp(thing);
+        }
+
+        public override void TakeDamage(float damage, ActiveThing Attacker)
+        {
+            base.TakeDamage(damage, Attacker);
+            CallForHelp(Attacker);
+        }
+
+        void CallForHelp(ActiveThing thing)
+        {
+            if (Group != null && !(thing is Shark))
+                foreach (var fish in Group.Fishes)
+                {
+                    if (UnityEngine.Random.Range(0, 100) < 50)
+                    {
+                        var otherTeotacaSpy = fish as TeotacaGreen;
+                        if (otherTeotacaSpy == null || otherTeotacaSpy.state == State.Killing || otherTeotacaSpy.state == State.StunnedOrSleeping)
+                            continue;
+                        otherTeotacaSpy.state = State.Killing;
+                        otherTeotacaSpy.TargetToEat = thing;
+                    }
+
+                }
+        }
+    }
+}
