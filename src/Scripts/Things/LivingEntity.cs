@@ -8,13 +8,11 @@ namespace Assets.Code {
     using Assets.Code.GameLogic.Things.Extensions;
     using Assets.Code.GameLogic.Things.Foods;
     using Assets.Code.GameLogic.Things.SpecialFishes;
-    using Assets.Code.GameLogic.Things.SpecialFishes.Extensions;
     using Settings = Assets.Code.GameLogic.UI.Settings;
     using Assets.Code.Maps;
     using Assets.Code.Things;
     using Assets.Code.Things.Extensions;
     using Assets.Code.Things.Foods;
-    using Assets.Code.Things.Foods.SpecialFoods;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -661,7 +659,8 @@ namespace Assets.Code {
         public enum State {
             Escaping,
             SeekingFood,
-            Killing
+            Killing,
+            StunnedOrSleeping
         }
 
         [Range(0, 101)]

@@ -4,6 +4,7 @@ using Assets.Code.GameLogic.Net;
 using Assets.Code.Generic;
 using Assets.Code.GameLogic.UI;
 using UnityEngine;
+using Settings = Assets.Code.GameLogic.UI.Settings;
 
 namespace Assets.Code.Things
 {

@@ -4,6 +4,7 @@ using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.Net;
 using Assets.Code.Generic;
 using Assets.Code.GameLogic.Things.Foods;
+using Settings = Assets.Code.GameLogic.UI.Settings;
 
 namespace Assets.Code.GameLogic.Things
 {

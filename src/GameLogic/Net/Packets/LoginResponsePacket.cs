@@ -32,12 +32,12 @@ namespace Assets.Code.GameLogic.Net.Packets
 
         public override void Execute()
         {
-            UI.LoadingScreen.OnLoad = () =>
+            Assets.Code.UI.LoadingScreen.OnLoad = () =>
                                           {
                                               Dialogue.ShowOk(Message);
                                               Generic.Monosingleton<Player>.Instance.SendToServer(new LoadingFinishedPacket());
                                           };   
-            UI.LoadingScreen.Load(SceneName);
+            Assets.Code.UI.LoadingScreen.Load(SceneName);
         }
     }
 }

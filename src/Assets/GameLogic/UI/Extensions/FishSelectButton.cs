@@ -26,7 +26,7 @@ namespace Assets.Code.UI.Extensions
 			{
 				CurrentlySelectedLivingEntity = ThisLivingEntity;
 				SpectateButton.IsSpectating = false;
-				PlaytimeMenu.Instance.Turn(value: true);
+				PlaytimeMenu.Instance.Turn(state: true);
 				if (PlayerController.Instance != null)
 				{
 					PlayerController.Instance.CurrentLivingEntity.TakeDamage(1000000f, PlayerController.Instance.CurrentLivingEntity);

@@ -8,7 +8,6 @@ using Assets.Code.Things;
 using Assets.Code.GameLogic.Net;
 using UnityStandardAssets.ImageEffects;
 using Assets.Code.UI.Settings;
-using Assets.Code.GameLogic.Utils.Network;
 
 [ExecuteInEditMode()]
 public class NPCSpawn : Thing

@@ -1,15 +1,14 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using Network;
 using Assets.Code.GameLogic.Net.Packets;
 using Assets.Code.Things;
 using Assets.Code.GameLogic.Net;
 using UnityStandardAssets.ImageEffects;
 using Assets.Code.UI.Settings;
 using Assets.Code.UI;
-using Assets.Code.GameLogic.Utils.Network;
 using Assets.Code.GameLogic.Things.Actions;
+using Assets.Code.Maps;
 
 namespace Assets.Code
 {
@@ -175,9 +174,9 @@ namespace Assets.Code
                 return;
 
 
-            CurrentLivingEntity.Cast(CurrentLivingEntity.ConsumeAction, Input.GetKey(Controls.Instance.Get(Controls.Setting.Action0)));
-            CurrentLivingEntity.Cast(CurrentLivingEntity.DamageAction, Input.GetKey(Controls.Instance.Get(Controls.Setting.Action1)));
-            CurrentLivingEntity.IsSprinting = Input.GetKey(Controls.Instance.Get(Controls.Setting.Sprint));
+            CurrentLivingEntity.Cast(CurrentLivingEntity.ConsumeAction, Input.GetKey((KeyCode)Controls.Instance.Get(Controls.Setting.Action0)));
+            CurrentLivingEntity.Cast(CurrentLivingEntity.DamageAction, Input.GetKey((KeyCode)Controls.Instance.Get(Controls.Setting.Action1)));
+            CurrentLivingEntity.IsSprinting = Input.GetKey((KeyCode)Controls.Instance.Get(Controls.Setting.Sprint));
 
             #region Swim up
             var pos = transform.position;
@@ -188,7 +187,7 @@ namespace Assets.Code
                 return;
             }
 
-            if (Input.GetKey(Controls.Instance.Get(Controls.Setting.Forward)))
+            if (Input.GetKey((KeyCode)Controls.Instance.Get(Controls.Setting.Forward)))
             {
                 CurrentLivingEntity.IsSwimming = true;
             }
@@ -196,7 +195,7 @@ namespace Assets.Code
             {
                 CurrentLivingEntity.IsSwimming = false;
             }
-            if (Input.GetKey(Controls.Instance.Get(Controls.Setting.Backward)) && !Player.Exists)
+            if (Input.GetKey((KeyCode)Controls.Instance.Get(Controls.Setting.Backward)) && !Player.Exists)
             {
                 CurrentLivingEntity.rigidbody.velocity += -transform.forward * Time.deltaTime * CurrentLivingEntity.MovemSpeed * (0.5f + CurrentLivingEntity.Scale / 2) * 1f;
             }

@@ -9,6 +9,7 @@ using Assets.Code.GameLogic.Net.Packets;
 using Assets.Code.GameLogic.Net;
 using Assets.Code.GameLogic.Things.Actions;
 using Assets.Code.Generic;
+using Settings = Assets.Code.GameLogic.UI.Settings;
 
 namespace Assets.Code.GameLogic.Things.Crabs
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 #pragma warning disable
 using Assets.Code.GameLogic.Things.Crabs;
-using Assets.Code.GameLogic.Things.Boss;
 #pragma warning restore
 
 namespace Assets.Code.GameLogic.Things.Extensions
