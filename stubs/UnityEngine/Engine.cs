@@ -388,6 +388,7 @@ namespace UnityEngine
         {
             result = value;
             if (!Serializable(type)) return false;
+            if (value == null && (type.IsArray || type.IsGenericType)) value = type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type);
             if (value == null) return true;
             if (typeof(Object).IsAssignableFrom(type)) result = remap(value);
             else if (type.IsArray)
@@ -404,6 +405,20 @@ namespace UnityEngine
                 result = list;
             }
             return true;
+        }
+
+        // Unity's serializer never leaves a serialized list or array null: an asset's component gets empty ones
+        internal static void FillCollections(Component c)
+        {
+            for (var t = c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+            {
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    object value;
+                    bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+                    if (serialized && !f.IsNotSerialized && f.GetValue(c) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType) && Serialized(null, f.FieldType, o => o, out value)) f.SetValue(c, value);
+                }
+            }
         }
 
         static object Element(object item, Func<object, object> remap) { return item is Object ? remap(item) : item; }

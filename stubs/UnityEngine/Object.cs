@@ -101,6 +101,7 @@ namespace UnityEngine
             }
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
+            if (isAsset) Engine.FillCollections(c);
             Engine.Refresh(c);
             return c;
         }

@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using FeedAndGrow;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    // the example's scenes and assets on the stand-in loop, with simulated time and the console captured
+    public class Game : IDisposable
+    {
+        public const float Step = 1f / 30f;
+        public readonly StringWriter Log = new StringWriter();
+        readonly TextWriter console = Console.Out;
+        readonly Commands commands;
+
+        public Game(string promo = null)
+        {
+            Host.Reset();
+            Console.SetOut(Log);
+            Host.PrefsFile = Path.GetTempFileName();
+            World.Setup(null, promo ?? "http://127.0.0.1:1/");
+            Host.Play("MainMenu");
+            commands = new Commands(Run);
+            Run(0f);
+        }
+
+        // runs frames of simulated time (at least one)
+        public void Run(float seconds)
+        {
+            for (float t = 0f; t == 0f || t < seconds; t += Step) Host.Frame(Step);
+        }
+
+        public void Do(params string[] lines)
+        {
+            foreach (var line in lines) commands.Run(line);
+        }
+
+        public string Screen()
+        {
+            var before = Log.ToString().Length;
+            Commands.Screen();
+            return Log.ToString().Substring(before);
+        }
+
+        public void Dispose()
+        {
+            Host.Reset();
+            Console.SetOut(console);
+        }
+    }
+}
