@@ -31,6 +31,7 @@ namespace FeedAndGrow
             Host.PrefsFile = Path.GetFullPath(prefs);
             World.Setup(join, promo);
             Host.Play("MainMenu");
+            RealTime(0f);
 
             var lines = new BlockingCollection<string>();
             new Thread(() =>
