@@ -1,0 +1,223 @@
+using System.Linq;
+using Assets.Code;
+using Assets.Code.GameLogic.Things.Foods;
+using Assets.Code.GameLogic.Things.SpecialFishes;
+using Assets.Code.Things;
+using Assets.Code.Things.Foods;
+using Assets.Code.Things.SpecialFishes;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class SeaTests
+    {
+        static Game Reef()
+        {
+            var game = new Game();
+            game.Do("click Play", "click Reef", "wait 1");
+            return game;
+        }
+
+        static T[] All<T>() where T : Component
+        {
+            return UnityEngine.Host.Objects.Select(o => o.GetComponent<T>()).Where(c => c != null).ToArray();
+        }
+
+        [Fact]
+        public void SpawnsKeepEachSpeciesAtItsCountAndReplaceTheKilled()
+        {
+            using (var game = Reef())
+            {
+                game.Run(3f);
+                var bibos = All<Bibos>();
+                Assert.Equal(7, bibos.Length);
+                Assert.All(bibos, b => Assert.True(Vector3.Distance(b.Home, b.transform.position) < 15f));
+                Assert.Equal(2, All<Shark>().Length);
+
+                bibos[0].TakeDamage(1000f, bibos[1]);
+                game.Run(1f);
+                Assert.True(bibos[0] == null);
+                Assert.Equal(7, All<Bibos>().Length);
+            }
+        }
+
+        [Fact]
+        public void FoodInsectsAndFruitRegrow()
+        {
+            using (var game = Reef())
+            {
+                game.Run(4f);
+                Assert.Equal(10, Plancton.Amount);
+                Assert.Equal(30, Bumph.Amount);
+                Assert.Equal(10, Shrimp.Amount);
+                Assert.Equal(10, Insect.Amount);
+                Assert.All(All<Insect>(), i => Assert.True(i.transform.position.y > FeedAndGrow.World.Surface));
+                Assert.All(All<Plancton>(), p => Assert.InRange(p.transform.position.y, FeedAndGrow.World.Ground, FeedAndGrow.World.Ground + 6f));
+
+                game.Run(2f);
+                var fruits = All<Fruit>();
+                Assert.Equal(3, fruits.Length);
+                fruits[0].Remove();
+                game.Run(1f);
+                Assert.Equal(2, All<Fruit>().Length);
+                game.Run(5f);
+                Assert.Equal(3, All<Fruit>().Length);
+            }
+        }
+    
+
+        // a fish alone in an empty corner, with a food right ahead of it
+        static T Alone<T>(Game game, Food food) where T : LivingEntity
+        {
+            var fish = All<T>().First();
+            fish.transform.position = new Vector3(240f, -20f, 240f);
+            fish.transform.rotation = Quaternion.identity;
+            fish.rigidbody.velocity = Vector3.zero;
+            food.transform.position = new Vector3(240f, -20f, 241f);
+            food.GetComponent<Rigidbody>().velocity = Vector3.zero;
+            return fish;
+        }
+
+        static Food Spawn(string path)
+        {
+            return ((GameObject)Object.Instantiate(Resources.Load(path), Vector3.zero, Quaternion.identity)).GetComponent<Food>();
+        }
+
+        [Fact]
+        public void AFishSeesFoodItMayEatAndEatsIt()
+        {
+            using (var game = Reef())
+            {
+                var meat = Spawn("Food/Meat");
+                var bibos = Alone<Bibos>(game, meat);
+                float energy = bibos.Energy = 0.2f;
+                game.Run(6f);
+                Assert.True(meat == null);
+                Assert.True(bibos.Energy > energy);
+                Assert.True(bibos.Experience > 0f || bibos.Level > 1);
+            }
+        }
+
+        [Fact]
+        public void AFishLeavesFoodItDoesNotEat()
+        {
+            using (var game = Reef())
+            {
+                var meat = Spawn("Food/Meat");
+                var blue = Alone<Blue>(game, meat);
+                game.Run(3f);
+                Assert.True(meat != null);
+                Assert.NotEqual<ActiveThing>(meat, blue.TargetToEat);
+            }
+        }
+
+        [Fact]
+        public void ExperiencePastTheThresholdLevelsUpAndGrows()
+        {
+            using (var game = Reef())
+            {
+                var bibos = All<Bibos>().First();
+                float scale = bibos.Scale, threshold = scale / 4f / bibos.HealthStat;
+                bibos.Experience = threshold * 0.9f;
+                Assert.Equal(1, bibos.Level);
+                bibos.Experience = threshold * 1.1f;
+                Assert.Equal(2, bibos.Level);
+                Assert.Equal(0f, bibos.Experience);
+                Assert.True(bibos.Scale > scale);
+            }
+        }
+
+        [Fact]
+        public void BitesHurtOtherKindsOnlyAndScaleWithDamageStat()
+        {
+            using (var game = Reef())
+            {
+                var bibos = All<Bibos>().Take(2).ToArray();
+                var shark = All<Shark>().First();
+                float health = bibos[1].Health;
+                bibos[0].AttepmtToDamage(bibos[1]);
+                Assert.Equal(health, bibos[1].Health);
+
+                float sharkHealth = shark.Health, expected = (0.02f + bibos[0].Scale * bibos[0].Scale * 0.065f) * (0.1f + bibos[0].DamageStat);
+                bibos[0].AttepmtToDamage(shark);
+                Assert.Equal(sharkHealth - Mathf.Min(expected, shark.Scale), shark.Health, 4);
+                Assert.Equal(LivingEntity.State.Killing, shark.state);
+                Assert.Same(bibos[0], shark.TargetToEat);
+            }
+        }
+
+        [Fact]
+        public void TheDeadBurstIntoChunksWithBlood()
+        {
+            using (var game = Reef())
+            {
+                var shark = All<Shark>().First();
+                shark.Scale = 2f;
+                int meat = All<Meat>().Length;
+                shark.TakeDamage(1000f, shark);
+                Assert.True(shark.Dead);
+                game.Run(0.5f);
+                Assert.True(shark == null);
+                var names = All<Meat>().Select(m => m.name).ToList();
+                Assert.Contains("Head(Clone)", names);
+                Assert.Contains("Tail(Clone)", names);
+                Assert.Contains("Mid(Clone)", names);
+                Assert.True(names.Count(n => n == "Meat(Clone)") >= 3);
+                Assert.Contains(UnityEngine.Host.Objects, o => o.name == "Blood2(Clone)");
+            }
+        }
+
+        [Fact]
+        public void AHardCollisionStunsAFish()
+        {
+            using (var game = Reef())
+            {
+                var bibos = All<Bibos>().First();
+                var meat = Spawn("Food/Meat");
+                Alone<Bibos>(game, meat);
+                meat.GetComponent<Collider>().isTrigger = false;
+                meat.transform.position = bibos.transform.position + Vector3.back * 1.2f;
+                meat.GetComponent<Rigidbody>().velocity = Vector3.forward * 60f;
+                game.Run(0.2f);
+                Assert.True(bibos.Stunned);
+            }
+        }
+
+        [Fact]
+        public void AnEggGrowsAndHatchesItsFish()
+        {
+            using (var game = Reef())
+            {
+                var go = new GameObject("Egg");
+                go.AddComponent<Rigidbody>();
+                go.AddComponent<SphereCollider>();
+                go.transform.position = new Vector3(200f, -20f, 200f);
+                go.transform.localScale = Vector3.one * 0.5f;
+                var egg = go.AddComponent<EggSphere>();
+                var fish = ((GameObject)Object.Instantiate(Resources.Load("NPCS/Blue"), Vector3.zero, Quaternion.identity)).GetComponent<LivingEntity>();
+                game.Run(0f);
+                egg.Entity = fish;
+                game.Run(0.5f);
+                Assert.False(fish.enabled);
+                game.Run(3f);
+                Assert.True(egg == null);
+                Assert.True(fish.enabled && fish.Stunned);
+                Assert.Equal(new Vector3(200f, -20f, 200f), fish.Home);
+            }
+        }
+
+        [Fact]
+        public void ThingsCrossingTheSurfaceSplashAndAreDrawnBackDown()
+        {
+            using (var game = Reef())
+            {
+                var meat = Spawn("Food/Meat");
+                meat.transform.position = new Vector3(200f, FeedAndGrow.World.Surface + 3f, 200f);
+                game.Run(1f);
+                Assert.Contains(UnityEngine.Host.Objects, o => o.name.StartsWith("SplashEffect"));
+                Assert.True(meat.transform.position.y < FeedAndGrow.World.Surface);
+            }
+        }
+    }
+}
