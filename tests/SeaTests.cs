@@ -219,5 +219,130 @@ namespace Tests
                 Assert.True(meat.transform.position.y < FeedAndGrow.World.Surface);
             }
         }
+    
+
+        static T Put<T>(T fish, Vector3 position, float scale) where T : LivingEntity
+        {
+            fish.transform.position = position;
+            fish.transform.rotation = Quaternion.identity;
+            fish.TargetRotation = Quaternion.identity;
+            fish.rigidbody.velocity = Vector3.zero;
+            fish.Scale = scale;
+            return fish;
+        }
+
+        [Fact]
+        public void APredatorHuntsBitesAndHoldsItsPrey()
+        {
+            using (var game = Reef())
+            {
+                var raptor = Put(All<Raptor>().First(), new Vector3(240f, -20f, 240f), 1.5f);
+                var prey = Put(All<Blue>().First(), new Vector3(240f, -20f, 241.2f), 0.7f);
+                prey.Stun(20f);
+                float health = prey.Health;
+                bool held = false;
+                for (int i = 0; i < 150 && !held; i++)
+                {
+                    game.Run(Game.Step);
+                    held = raptor._joint != null;
+                }
+                Assert.True(held);
+                Assert.True(prey.Health < health);
+                Assert.Equal(LivingEntity.State.Escaping, prey.state);
+                Assert.Contains(prey, raptor.Bitten);
+                game.Run(4f);
+                Assert.True(raptor._joint == null);
+            }
+        }
+
+        [Fact]
+        public void ACrabPinchesWithItsClaw()
+        {
+            using (var game = Reef())
+            {
+                var crab = Put(All<Assets.Code.GameLogic.Things.Crabs.Crab>().First(), new Vector3(240f, -20f, 240f), 1f);
+                var prey = Put(All<Blue>().First(), new Vector3(240f, -20f, 240.8f), 0.7f);
+                prey.Stun(20f);
+                float health = prey.Health;
+                crab.IsContolledExternaly = true;
+                game.Run(Game.Step);
+                crab.Cast(crab.DamageAction, true);
+                Assert.IsType<Assets.Code.GameLogic.Things.Actions.Claw>(crab.Action);
+                game.Run(0.5f);
+                for (int i = 0; i < 60 && prey.Health >= health; i++)
+                {
+                    crab.Cast(crab.DamageAction, false);
+                    game.Run(Game.Step);
+                }
+                Assert.True(prey.Health < health);
+            }
+        }
+
+        [Fact]
+        public void FishOfAKindSchoolBehindTheBiggest()
+        {
+            using (var game = Reef())
+            {
+                game.Run(3f);
+                var group = All<Assets.Code.GameLogic.Things.Group.FishGroup>().First(g => g.Fishes.Count > 1);
+                Assert.All(group.Fishes, f => Assert.Equal(group.Leader.GetType(), f.GetType()));
+                Assert.Equal(group.Fishes.Max(f => f.Scale), group.Leader.Scale);
+            }
+        }
+
+        [Fact]
+        public void FishNearTheCameraShowTheirDetail()
+        {
+            using (var game = Reef())
+            {
+                var camera = Assets.Code.GameLogic.InGameCamera.Instance.transform;
+                var fish = Put(All<Shark>().First(), camera.position + camera.forward * 5f, 1f);
+                fish.Stun(20f);
+                game.Run(2.5f);
+                Assert.True(fish.HighDetail && fish.MediumDetail);
+                var low = fish.GetComponentsInChildren<Transform>(true).First(t => t.name == "LowDetail");
+                Assert.False(low.gameObject.activeSelf);
+                Put(fish, camera.position + camera.forward * 100f, 1f);
+                game.Run(2.5f);
+                Assert.False(fish.HighDetail || fish.MediumDetail);
+                Assert.True(low.gameObject.activeSelf);
+                Assert.False(fish.transform.GetChild(0).GetComponent<Animation>().enabled);
+            }
+        }
+
+        [Fact]
+        public void PlanktonSwumThroughGivesExperienceAndInsectsGrowth()
+        {
+            using (var game = Reef())
+            {
+                var blue = Put(All<Blue>().First(), new Vector3(240f, -20f, 240f), 0.5f);
+                blue.Stun(20f);
+                var plancton = Spawn("Food/Plancton");
+                plancton.transform.position = blue.transform.position;
+                game.Run(0.2f);
+                Assert.True(blue.Experience > 0f);
+
+                var insect = Spawn("Food/Insect");
+                insect.transform.position = blue.transform.position;
+                game.Run(0.2f);
+                Assert.True(blue.Scale > 0.5f);
+            }
+        }
+    
+
+        [Fact]
+        public void ABittenRaptorCallsItsGroupForHelp()
+        {
+            using (var game = Reef())
+            {
+                game.Run(3f);
+                var group = All<Assets.Code.GameLogic.Things.Group.FishGroup>().First(g => g.Leader is Raptor && g.Fishes.Count > 2);
+                var attacker = All<Blue>().First();
+                var victim = (Raptor)group.Fishes[0];
+                victim.TakeDamage(0.01f, attacker);
+                victim.TakeDamage(0.01f, attacker);
+                Assert.Contains(group.Fishes, f => f != victim && f.TargetToEat == attacker && f.state == LivingEntity.State.Killing);
+            }
+        }
     }
 }
