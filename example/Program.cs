@@ -31,6 +31,7 @@ namespace FeedAndGrow
             Host.PrefsFile = Path.GetFullPath(prefs);
             World.Setup(join, promo);
             Host.Play("MainMenu");
+            lastFrame = clock.Elapsed.TotalSeconds;
             RealTime(0f);
 
             var lines = new BlockingCollection<string>();
@@ -53,6 +54,7 @@ namespace FeedAndGrow
         }
 
         static readonly Stopwatch clock = Stopwatch.StartNew();
+        static double lastFrame;
 
         // runs frames for the given seconds of real time (at least one frame)
         static void RealTime(float seconds)
@@ -60,9 +62,10 @@ namespace FeedAndGrow
             var end = clock.Elapsed.TotalSeconds + seconds;
             do
             {
-                var start = clock.Elapsed.TotalSeconds;
-                Thread.Sleep(15);
-                Host.Frame((float)(clock.Elapsed.TotalSeconds - start));
+                Thread.Sleep(10);
+                var now = clock.Elapsed.TotalSeconds;
+                Host.Frame((float)(now - lastFrame));
+                lastFrame = now;
             } while (clock.Elapsed.TotalSeconds < end && !Host.QuitRequested);
         }
     }
