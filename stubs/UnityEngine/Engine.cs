@@ -49,7 +49,7 @@ namespace UnityEngine
 
         public static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
-        // ends the game: destroys every object and forgets assets, scenes, time and input
+        // ends the game: destroys every object, forgets assets, scenes, time and input, and seeds Random the same way each time
         public static void Reset()
         {
             foreach (var go in Engine.objects.ToList()) if (go.transform.parent == null) Engine.DestroyNow(go);
@@ -64,6 +64,7 @@ namespace UnityEngine
             Physics.Reset();
             Time.Reset();
             Input.Reset();
+            Random.Reset();
             Application.loadedLevelName = string.Empty;
             Application.isPlaying = false;
             QuitRequested = false;

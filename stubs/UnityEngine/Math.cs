@@ -205,6 +205,7 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random rng = new System.Random();
+        internal static void Reset() { rng = new System.Random(0); }
         public static float value { get { return (float)rng.NextDouble(); } }
         public static float Range(float min, float max) { return min + (max - min) * (float)rng.NextDouble(); }
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
