@@ -90,16 +90,17 @@ namespace FeedAndGrow
             switch (words[0])
             {
                 case "click":
+                    advance(0f); // as in a frame: what was made last frame has started
                     var item = Find<tk2dUIItem>(line.Substring(6).Trim());
                     if (item == null) Console.WriteLine("nothing to click: " + line.Substring(6).Trim());
                     else item.SimulateClick();
                     advance(0f);
                     break;
                 case "key":
-                    var key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
-                    Host.Key(key, true);
+                    var keys = words[1].Split('+').Select(k => (KeyCode)Enum.Parse(typeof(KeyCode), k, true)).ToList();
+                    keys.ForEach(k => Host.Key(k, true));
                     advance(Seconds(words, 2, 0f));
-                    Host.Key(key, false);
+                    keys.ForEach(k => Host.Key(k, false));
                     advance(0f);
                     break;
                 case "mouse":

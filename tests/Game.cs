@@ -19,6 +19,11 @@ namespace Tests
         public Game(string promo = null)
         {
             Host.Reset();
+            // the game's statics as a new process starts them
+            SpectateButton.IsSpectating = true;
+            Assets.Code.UI.PlaytimeMenu.STATE = false;
+            Assets.Code.UI.MyFishState.RespawnTimer = 5f;
+            PlayerCurrency.Amount = 0;
             Console.SetOut(Log);
             Host.PrefsFile = Path.GetTempFileName();
             World.Setup(null, promo ?? "http://127.0.0.1:1/");

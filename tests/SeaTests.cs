@@ -12,14 +12,14 @@ namespace Tests
 {
     public class SeaTests
     {
-        static Game Reef()
+        internal static Game Reef()
         {
             var game = new Game();
             game.Do("click Play", "click Reef", "wait 1");
             return game;
         }
 
-        static T[] All<T>() where T : Component
+        internal static T[] All<T>() where T : Component
         {
             return UnityEngine.Host.Objects.Select(o => o.GetComponent<T>()).Where(c => c != null).ToArray();
         }
