@@ -16,7 +16,7 @@ namespace Tests
         readonly TextWriter console = Console.Out;
         readonly Commands commands;
 
-        public Game(string promo = null)
+        public Game(string promo = null, string prefs = null)
         {
             Host.Reset();
             // the game's statics as a new process starts them
@@ -25,7 +25,7 @@ namespace Tests
             Assets.Code.UI.MyFishState.RespawnTimer = 5f;
             PlayerCurrency.Amount = 0;
             Console.SetOut(Log);
-            Host.PrefsFile = Path.GetTempFileName();
+            Host.PrefsFile = prefs ?? Path.GetTempFileName();
             World.Setup(null, promo ?? "http://127.0.0.1:1/");
             Host.Play("MainMenu");
             commands = new Commands(Run);

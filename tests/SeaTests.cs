@@ -250,8 +250,9 @@ namespace Tests
                 Assert.True(prey.Health < health);
                 Assert.Equal(LivingEntity.State.Escaping, prey.state);
                 Assert.Contains(prey, raptor.Bitten);
+                var joint = raptor._joint;
                 game.Run(4f);
-                Assert.True(raptor._joint == null);
+                Assert.True(joint == null);
             }
         }
 

@@ -48,7 +48,7 @@ public class AudioSoundEffect : MonoBehaviour
         s.Play();
         if (!s.loop)
         {
-            StartCoroutine(AddToPool(s.time));
+            StartCoroutine(AddToPool(s.clip == null ? 0f : s.clip.length));
         }
     }
 

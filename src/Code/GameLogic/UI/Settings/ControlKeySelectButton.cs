@@ -39,6 +39,25 @@ namespace Assets.Code.GameLogic.UI.Settings
             }
         }
 
+        private void Update()
+        {
+            if (_inselect != this)
+            {
+                return;
+            }
+
+            foreach (KeyCode key in System.Enum.GetValues(typeof(KeyCode)))
+            {
+                if (Input.GetKeyDown(key))
+                {
+                    Value = (int)key;
+                    Deselect();
+                    _inselect = null;
+                    return;
+                }
+            }
+        }
+
         private void Select()
         {
             _inselect = this;
