@@ -136,6 +136,7 @@ namespace Tests
                 Assert.True(PlayerCurrency.Amount > 0);
 
                 var blue = InTheMouth<Blue>(fish);
+                blue.Stun(5f);
                 float health = blue.Health;
                 game.Do("key Mouse0 0.5", "wait 0.2");
                 Assert.True(blue.Health < health);

@@ -61,10 +61,12 @@ namespace UnityEngine
             Engine.delayed.Clear();
             Engine.pendingStarts.Clear();
             Engine.pendingLoad = null;
+            Engine.fixedAccumulator = 0f;
             Physics.Reset();
             Time.Reset();
             Input.Reset();
             Random.Reset();
+            Object.lastId = 0;
             Application.loadedLevelName = string.Empty;
             Application.isPlaying = false;
             QuitRequested = false;
@@ -82,7 +84,7 @@ namespace UnityEngine
         internal static List<MonoBehaviour> pendingStarts = new List<MonoBehaviour>();
         internal static AsyncOperation pendingLoad;
         static int hold;
-        static float fixedAccumulator;
+        internal static float fixedAccumulator;
 
         internal static void Register(GameObject go)
         {

@@ -25,7 +25,10 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) { return !(a == b); }
         public static implicit operator bool(Object o) { return !IsNull(o); }
         public override bool Equals(object o) { return o is Object ? this == (Object)o : o == null && destroyed; }
-        public override int GetHashCode() { return base.GetHashCode(); }
+        // as in Unity, the hash is the instance id, given in creation order
+        internal static int lastId;
+        readonly int instanceId = ++lastId;
+        public override int GetHashCode() { return instanceId; }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         public static void Destroy(Object obj) { Destroy(obj, 0f); }
