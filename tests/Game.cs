@@ -38,6 +38,17 @@ namespace Tests
             for (float t = 0f; t == 0f || t < seconds; t += Step) Host.Frame(Step);
         }
 
+        // runs frames until done, for at most 10 s of real time (what other threads or processes do takes real time)
+        public void Until(Func<bool> done)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.Elapsed.TotalSeconds < 10)
+            {
+                System.Threading.Thread.Sleep(5);
+                Run(0f);
+            }
+        }
+
         public void Do(params string[] lines)
         {
             foreach (var line in lines) commands.Run(line);

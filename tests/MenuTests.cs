@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -79,16 +78,6 @@ namespace Tests
             return listener;
         }
 
-        static void Until(Game game, Func<bool> done)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!done() && clock.Elapsed.TotalSeconds < 10)
-            {
-                Thread.Sleep(10);
-                game.Run(0f);
-            }
-        }
-
         [Fact]
         public void ThePromoDownloadsItsLinkAndImageAndOpensTheDestination()
         {
@@ -97,7 +86,7 @@ namespace Tests
             using (var game = new Game(url))
             {
                 var plane = Object("Menu/Promo/Plane");
-                Until(game, () => plane.activeSelf);
+                game.Until(() => plane.activeSelf);
                 Assert.True(plane.activeSelf);
                 Assert.False(Object("Menu/Promo/LoadingSprite").activeSelf);
                 Assert.False(Object("Menu/Promo/LoadingLabel").activeSelf);
@@ -115,7 +104,7 @@ namespace Tests
             using (var game = new Game(url + "missing"))
             {
                 var label = Object("Menu/Promo/LoadingLabel");
-                Until(game, () => !label.activeSelf);
+                game.Until(() => !label.activeSelf);
                 Assert.False(label.activeSelf);
                 Assert.False(Object("Menu/Promo/LoadingSprite").activeSelf);
                 Assert.False(Object("Menu/Promo/Plane").activeSelf);

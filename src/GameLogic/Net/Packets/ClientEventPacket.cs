@@ -38,7 +38,7 @@ namespace Assets.Code.GameLogic.Net.Packets
 
         public override void Execute(Client client)
         {
-            if (client.Fish == null || id < 0 || id >= Map.Instance.Things.Length)
+            if (client.Fish == null)
                 return;
 
             var thing = Map.Instance.Things[id] as ActiveThing;
