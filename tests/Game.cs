@@ -24,6 +24,7 @@ namespace Tests
             Assets.Code.UI.PlaytimeMenu.STATE = false;
             Assets.Code.UI.MyFishState.RespawnTimer = 5f;
             PlayerCurrency.Amount = 0;
+            Assets.Code.LivingEntity.FishAmountList.Clear();
             Console.SetOut(Log);
             Host.PrefsFile = prefs ?? Path.GetTempFileName();
             World.Setup(null, promo ?? "http://127.0.0.1:1/");
