@@ -49,7 +49,8 @@ namespace UnityEngine
 
         public static string PathOf(Transform t) { return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name; }
 
-        // ends the game: destroys every object, forgets assets, scenes, time and input, and seeds Random the same way each time
+        // ends the game: destroys every object, forgets assets, scenes, time and input, and restarts Random and the
+        // instance ids, so that each game runs the same way
         public static void Reset()
         {
             foreach (var go in Engine.objects.ToList()) if (go.transform.parent == null) Engine.DestroyNow(go);
