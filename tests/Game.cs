@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using FeedAndGrow;
 using UnityEngine;
 using Xunit;
@@ -31,6 +32,21 @@ namespace Tests
             Host.Play("MainMenu");
             commands = new Commands(Run);
             Run(0f);
+        }
+
+        // a game on the Reef, spectating, with the given points
+        public static Game Reef(int points = 0)
+        {
+            var game = new Game();
+            PlayerCurrency.Amount = points;
+            game.Do("click Play", "click Reef", "wait 1");
+            return game;
+        }
+
+        // the components T of every live object
+        public static T[] All<T>() where T : Component
+        {
+            return Host.Objects.Select(o => o.GetComponent<T>()).Where(c => c != null).ToArray();
         }
 
         // runs frames of simulated time (at least one)

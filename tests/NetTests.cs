@@ -105,7 +105,7 @@ namespace Tests
                 Assert.Equal(fish.ID, cast.id);
                 Assert.True(cast.start);
 
-                var shark = SeaTests.All<Shark>().First();
+                var shark = Game.All<Shark>().First();
                 float health = shark.Health;
                 player.Send(new ClientEventPacket(ThingAction.Type.Bite, shark.ID));
                 Assert.Equal(EventPacket.Event.DealDamage, player.Await<EventPacket>(game)._event);
@@ -140,7 +140,7 @@ namespace Tests
                     server.Await<LoadingFinishedPacket>(game);
                     Assert.Equal("Reef", Application.loadedLevelName);
                     Assert.Contains("OkDialogue(Clone)/Label: Welcome", game.Screen());
-                    Assert.Empty(SeaTests.All<LivingEntity>());
+                    Assert.Empty(Game.All<LivingEntity>());
 
                     var start = new Vector3(100f, -10f, 100f);
                     server.Send(new ThingInitPacket { id = 5, reference = "NPCS/Shark.prefab", position = start, scale = 2f });

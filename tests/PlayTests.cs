@@ -17,16 +17,6 @@ namespace Tests
 {
     public class PlayTests
     {
-        static T[] All<T>() where T : Component { return SeaTests.All<T>(); }
-
-        static Game Reef(int points)
-        {
-            var game = new Game();
-            PlayerCurrency.Amount = points;
-            game.Do("click Play", "click Reef", "wait 1");
-            return game;
-        }
-
         // the fish chosen, counted down and spawned with Space
         static LivingEntity Spawn(Game game, string fish)
         {
@@ -39,9 +29,9 @@ namespace Tests
         [Fact]
         public void TheListsShowPlayableFishCheapestFirstAndOnlyAnAffordableOneIsChosen()
         {
-            using (var game = Reef(10))
+            using (var game = Game.Reef(10))
             {
-                var buttons = All<FishSelectButton>().Where(b => b.gameObject.activeSelf).ToArray();
+                var buttons = Game.All<FishSelectButton>().Where(b => b.gameObject.activeSelf).ToArray();
                 Assert.Equal(new[] { "Bibos", "TeotacaOrange", "TeotacaGreen", "Browurag", "Raptor", "Nilin", "Shark", "Crab" }, buttons.Select(b => b.ThisLivingEntity.name));
                 Assert.Equal(Color.green, buttons[0].PriceLabel.color);
                 Assert.Equal(Color.yellow, buttons[1].PriceLabel.color);
@@ -63,7 +53,7 @@ namespace Tests
         [Fact]
         public void TheChosenFishSpawnsAfterTheCountdownForItsCost()
         {
-            using (var game = Reef(10))
+            using (var game = Game.Reef(10))
             {
                 game.Do("click TeotacaOrange", "wait 1");
                 Assert.Contains("text UI/FishState: Respawn available in 3 seconds", game.Screen());
@@ -89,7 +79,7 @@ namespace Tests
         [Fact]
         public void TheFishSwimsTurnsBitesWithTheCameraBehindAndTheHudShowsIt()
         {
-            using (var game = Reef(0))
+            using (var game = Game.Reef(0))
             {
                 var fish = Spawn(game, "Bibos");
                 var start = fish.transform.position;
@@ -117,7 +107,7 @@ namespace Tests
         // a thing of the sea placed in the player's mouth
         static T InTheMouth<T>(LivingEntity fish) where T : ActiveThing
         {
-            var thing = All<T>().First(t => t != fish);
+            var thing = Game.All<T>().First(t => t != fish);
             thing.transform.position = fish._eater.transform.position;
             thing.rigidbody.velocity = Vector3.zero;
             return thing;
@@ -126,7 +116,7 @@ namespace Tests
         [Fact]
         public void EatingPaysBitingMarksTheTargetAndTheHudShowsWhatHappens()
         {
-            using (var game = Reef(0))
+            using (var game = Game.Reef(0))
             {
                 var fish = Spawn(game, "Bibos");
                 var food = InTheMouth<Bumph>(fish);
@@ -155,7 +145,7 @@ namespace Tests
         [Fact]
         public void SprintingDrainsEnergyAndTheBackwardKeyBacksOff()
         {
-            using (var game = Reef(0))
+            using (var game = Game.Reef(0))
             {
                 var fish = Spawn(game, "Bibos");
                 fish.Energy = 0.5f;
@@ -175,7 +165,7 @@ namespace Tests
         [Fact]
         public void ZoomingInPastHalfGoesFirstPersonAndQShowsTheQuest()
         {
-            using (var game = Reef(0))
+            using (var game = Game.Reef(0))
             {
                 var fish = Spawn(game, "Bibos");
                 game.Do("wait 2", "scroll -10");
@@ -196,7 +186,7 @@ namespace Tests
         [Fact]
         public void DeathRemovesTheControllerRestartsTheCountdownAndTheMenuChoosesAgain()
         {
-            using (var game = Reef(0))
+            using (var game = Game.Reef(0))
             {
                 var fish = Spawn(game, "Bibos");
                 fish.TakeDamage(1000f, fish);
@@ -213,7 +203,7 @@ namespace Tests
         [Fact]
         public void TheMenuKeyTogglesTheMenuTimeTheCursorAndTheHud()
         {
-            using (var game = Reef(0))
+            using (var game = Game.Reef(0))
             {
                 Spawn(game, "Bibos");
                 Assert.True(PlaytimeBar.Instance.gameObject.activeSelf);
@@ -236,7 +226,7 @@ namespace Tests
         [Fact]
         public void SpectatingKillsTheFishAndFliesTheCamera()
         {
-            using (var game = Reef(0))
+            using (var game = Game.Reef(0))
             {
                 var fish = Spawn(game, "Bibos");
                 game.Do("key Tab", "click Spectate", "wait 0.1");
@@ -261,7 +251,7 @@ namespace Tests
         [Fact]
         public void BackToTheMenuSwapsTheCamerasAndTheReefStartsAgain()
         {
-            using (var game = Reef(0))
+            using (var game = Game.Reef(0))
             {
                 game.Do("click Back", "wait 0.5");
                 Assert.Equal("MainMenu", Application.loadedLevelName);

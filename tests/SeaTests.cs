@@ -12,57 +12,45 @@ namespace Tests
 {
     public class SeaTests
     {
-        internal static Game Reef()
-        {
-            var game = new Game();
-            game.Do("click Play", "click Reef", "wait 1");
-            return game;
-        }
-
-        internal static T[] All<T>() where T : Component
-        {
-            return UnityEngine.Host.Objects.Select(o => o.GetComponent<T>()).Where(c => c != null).ToArray();
-        }
-
         [Fact]
         public void SpawnsKeepEachSpeciesAtItsCountAndReplaceTheKilled()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
                 game.Run(3f);
-                var bibos = All<Bibos>();
+                var bibos = Game.All<Bibos>();
                 Assert.Equal(7, bibos.Length);
                 Assert.All(bibos, b => Assert.True(Vector3.Distance(b.Home, b.transform.position) < 15f));
-                Assert.Equal(2, All<Shark>().Length);
+                Assert.Equal(2, Game.All<Shark>().Length);
 
                 bibos[0].TakeDamage(1000f, bibos[1]);
                 game.Run(1f);
                 Assert.True(bibos[0] == null);
-                Assert.Equal(7, All<Bibos>().Length);
+                Assert.Equal(7, Game.All<Bibos>().Length);
             }
         }
 
         [Fact]
         public void FoodInsectsAndFruitRegrow()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
                 game.Run(4f);
                 Assert.Equal(10, Plancton.Amount);
                 Assert.Equal(30, Bumph.Amount);
                 Assert.Equal(10, Shrimp.Amount);
                 Assert.Equal(10, Insect.Amount);
-                Assert.All(All<Insect>(), i => Assert.True(i.transform.position.y > FeedAndGrow.World.Surface));
-                Assert.All(All<Plancton>(), p => Assert.InRange(p.transform.position.y, FeedAndGrow.World.Ground, FeedAndGrow.World.Ground + 6f));
+                Assert.All(Game.All<Insect>(), i => Assert.True(i.transform.position.y > FeedAndGrow.World.Surface));
+                Assert.All(Game.All<Plancton>(), p => Assert.InRange(p.transform.position.y, FeedAndGrow.World.Ground, FeedAndGrow.World.Ground + 6f));
 
                 game.Run(2f);
-                var fruits = All<Fruit>();
+                var fruits = Game.All<Fruit>();
                 Assert.Equal(3, fruits.Length);
                 fruits[0].Remove();
                 game.Run(1f);
-                Assert.Equal(2, All<Fruit>().Length);
+                Assert.Equal(2, Game.All<Fruit>().Length);
                 game.Run(5f);
-                Assert.Equal(3, All<Fruit>().Length);
+                Assert.Equal(3, Game.All<Fruit>().Length);
             }
         }
     
@@ -70,7 +58,7 @@ namespace Tests
         // a fish alone in an empty corner, with a food right ahead of it
         static T Alone<T>(Game game, Food food) where T : LivingEntity
         {
-            var fish = All<T>().First();
+            var fish = Game.All<T>().First();
             fish.transform.position = new Vector3(240f, -20f, 240f);
             fish.transform.rotation = Quaternion.identity;
             fish.rigidbody.velocity = Vector3.zero;
@@ -87,7 +75,7 @@ namespace Tests
         [Fact]
         public void AFishSeesFoodItMayEatAndEatsIt()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
                 var meat = Spawn("Food/Meat");
                 var bibos = Alone<Bibos>(game, meat);
@@ -102,7 +90,7 @@ namespace Tests
         [Fact]
         public void AFishLeavesFoodItDoesNotEat()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
                 var meat = Spawn("Food/Meat");
                 var blue = Alone<Blue>(game, meat);
@@ -115,9 +103,9 @@ namespace Tests
         [Fact]
         public void ExperiencePastTheThresholdLevelsUpAndGrows()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
-                var bibos = All<Bibos>().First();
+                var bibos = Game.All<Bibos>().First();
                 float scale = bibos.Scale, threshold = scale / 4f / bibos.HealthStat;
                 bibos.Experience = threshold * 0.9f;
                 Assert.Equal(1, bibos.Level);
@@ -131,10 +119,10 @@ namespace Tests
         [Fact]
         public void BitesHurtOtherKindsOnlyAndScaleWithDamageStat()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
-                var bibos = All<Bibos>().Take(2).ToArray();
-                var shark = All<Shark>().First();
+                var bibos = Game.All<Bibos>().Take(2).ToArray();
+                var shark = Game.All<Shark>().First();
                 float health = bibos[1].Health;
                 bibos[0].AttepmtToDamage(bibos[1]);
                 Assert.Equal(health, bibos[1].Health);
@@ -150,16 +138,16 @@ namespace Tests
         [Fact]
         public void TheDeadBurstIntoChunksWithBlood()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
-                var shark = All<Shark>().First();
+                var shark = Game.All<Shark>().First();
                 shark.Scale = 2f;
-                int meat = All<Meat>().Length;
+                int meat = Game.All<Meat>().Length;
                 shark.TakeDamage(1000f, shark);
                 Assert.True(shark.Dead);
                 game.Run(0.5f);
                 Assert.True(shark == null);
-                var names = All<Meat>().Select(m => m.name).ToList();
+                var names = Game.All<Meat>().Select(m => m.name).ToList();
                 Assert.Contains("Head(Clone)", names);
                 Assert.Contains("Tail(Clone)", names);
                 Assert.Contains("Mid(Clone)", names);
@@ -171,9 +159,9 @@ namespace Tests
         [Fact]
         public void AHardCollisionStunsAFish()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
-                var bibos = All<Bibos>().First();
+                var bibos = Game.All<Bibos>().First();
                 var meat = Spawn("Food/Meat");
                 Alone<Bibos>(game, meat);
                 meat.GetComponent<Collider>().isTrigger = false;
@@ -187,7 +175,7 @@ namespace Tests
         [Fact]
         public void AnEggGrowsAndHatchesItsFish()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
                 var go = new GameObject("Egg");
                 go.AddComponent<Rigidbody>();
@@ -210,7 +198,7 @@ namespace Tests
         [Fact]
         public void ThingsCrossingTheSurfaceSplashAndAreDrawnBackDown()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
                 var meat = Spawn("Food/Meat");
                 meat.transform.position = new Vector3(200f, FeedAndGrow.World.Surface + 3f, 200f);
@@ -234,10 +222,10 @@ namespace Tests
         [Fact]
         public void APredatorHuntsBitesAndHoldsItsPrey()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
-                var raptor = Put(All<Raptor>().First(), new Vector3(240f, -20f, 240f), 1.5f);
-                var prey = Put(All<Blue>().First(), new Vector3(240f, -20f, 241.2f), 0.7f);
+                var raptor = Put(Game.All<Raptor>().First(), new Vector3(240f, -20f, 240f), 1.5f);
+                var prey = Put(Game.All<Blue>().First(), new Vector3(240f, -20f, 241.2f), 0.7f);
                 prey.Stun(20f);
                 float health = prey.Health;
                 bool held = false;
@@ -259,10 +247,10 @@ namespace Tests
         [Fact]
         public void ACrabPinchesWithItsClaw()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
-                var crab = Put(All<Assets.Code.GameLogic.Things.Crabs.Crab>().First(), new Vector3(240f, -20f, 240f), 1f);
-                var prey = Put(All<Blue>().First(), new Vector3(240f, -20f, 240.8f), 0.7f);
+                var crab = Put(Game.All<Assets.Code.GameLogic.Things.Crabs.Crab>().First(), new Vector3(240f, -20f, 240f), 1f);
+                var prey = Put(Game.All<Blue>().First(), new Vector3(240f, -20f, 240.8f), 0.7f);
                 prey.Stun(20f);
                 float health = prey.Health;
                 crab.IsContolledExternaly = true;
@@ -282,10 +270,10 @@ namespace Tests
         [Fact]
         public void FishOfAKindSchoolBehindTheBiggest()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
                 game.Run(3f);
-                var group = All<Assets.Code.GameLogic.Things.Group.FishGroup>().First(g => g.Fishes.Count > 1);
+                var group = Game.All<Assets.Code.GameLogic.Things.Group.FishGroup>().First(g => g.Fishes.Count > 1);
                 Assert.All(group.Fishes, f => Assert.Equal(group.Leader.GetType(), f.GetType()));
                 Assert.Equal(group.Fishes.Max(f => f.Scale), group.Leader.Scale);
             }
@@ -294,10 +282,10 @@ namespace Tests
         [Fact]
         public void FishNearTheCameraShowTheirDetail()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
                 var camera = Assets.Code.GameLogic.InGameCamera.Instance.transform;
-                var fish = Put(All<Shark>().First(), camera.position + camera.forward * 5f, 1f);
+                var fish = Put(Game.All<Shark>().First(), camera.position + camera.forward * 5f, 1f);
                 fish.Stun(20f);
                 game.Run(2.5f);
                 Assert.True(fish.HighDetail && fish.MediumDetail);
@@ -314,9 +302,9 @@ namespace Tests
         [Fact]
         public void PlanktonSwumThroughGivesExperienceAndInsectsGrowth()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
-                var blue = Put(All<Blue>().First(), new Vector3(240f, -20f, 240f), 0.5f);
+                var blue = Put(Game.All<Blue>().First(), new Vector3(240f, -20f, 240f), 0.5f);
                 blue.Stun(20f);
                 var plancton = Spawn("Food/Plancton");
                 plancton.transform.position = blue.transform.position;
@@ -334,11 +322,11 @@ namespace Tests
         [Fact]
         public void ABittenRaptorCallsItsGroupForHelp()
         {
-            using (var game = Reef())
+            using (var game = Game.Reef())
             {
                 game.Run(3f);
-                var group = All<Assets.Code.GameLogic.Things.Group.FishGroup>().First(g => g.Leader is Raptor && g.Fishes.Count > 2);
-                var attacker = All<Blue>().First();
+                var group = Game.All<Assets.Code.GameLogic.Things.Group.FishGroup>().First(g => g.Leader is Raptor && g.Fishes.Count > 2);
+                var attacker = Game.All<Blue>().First();
                 var victim = (Raptor)group.Fishes[0];
                 victim.TakeDamage(0.01f, attacker);
                 victim.TakeDamage(0.01f, attacker);

@@ -79,7 +79,7 @@ namespace Tests
                 Assert.Equal(1f, PlayerPrefs.GetFloat("Graphics/FogDistance", 0f));
 
                 game.Do("click Play", "click Reef", "wait 3");
-                Assert.Equal(4, SeaTests.All<Bibos>().Length);
+                Assert.Equal(4, Game.All<Bibos>().Length);
                 Assert.Equal(12079f + 50000f, InGameCamera.Instance.GetComponent<GlobalFog>().startDistance);
             }
         }
@@ -158,13 +158,11 @@ namespace Tests
         [Fact]
         public void EveryFishSwimsWithALoopingSoundLouderWhenFastAndClose()
         {
-            using (var game = SeaTests.Reef())
+            using (var game = Game.Reef())
             {
                 var camera = InGameCamera.Instance.transform.position;
-                var fish = SeaTests.All<Bibos>().Take(2).ToArray();
+                var fish = Game.All<Bibos>().Take(2).ToArray();
                 Assert.All(fish, f => Assert.True(f.Swim.loop && f.Swim.isPlaying && f.Swim.clip.name == "Swim"));
-                fish[0].transform.position = fish[1].transform.position = camera + Vector3.forward;
-                fish[1].transform.position = camera + Vector3.forward * 100f;
                 fish[0].Swim.volume = fish[1].Swim.volume = 0f;
                 for (int i = 0; i < 60; i++)
                 {
