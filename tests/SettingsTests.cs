@@ -128,10 +128,13 @@ namespace Tests
         [Fact]
         public void SoundEffectsPlayThroughThePoolAndVolumesAreKept()
         {
-            var prefs = Prefs(() => PlayerPrefs.SetFloat("SoundVolume", 0.8f));
+            var prefs = Prefs(() => { PlayerPrefs.SetFloat("SoundVolume", 0.8f); PlayerPrefs.SetFloat("MusicVolume", 0.4f); });
             using (var game = new Game(prefs: prefs))
             {
                 var audio = Audiomanager.Instance;
+                var music = audio.GetComponent<AudioSource>();
+                Assert.True(music.isPlaying && music.loop && music.clip.name == "Music");
+                Assert.Equal(0.08f, music.volume, 4);
                 audio.PlaySoundEffect("Hit1", Vector3.one, 0.5f);
                 var effect = audio.GetComponentsInChildren<AudioSoundEffect>().Single();
                 Assert.Equal(Vector3.one, effect.transform.position);

@@ -16,7 +16,7 @@ namespace UnityEngine
 
         public static void RegisterAsset(string path, Object asset)
         {
-            if (string.IsNullOrEmpty(asset.name) || asset.name == "New Game Object") asset.name = path.Substring(path.LastIndexOf('/') + 1);
+            if (string.IsNullOrEmpty(asset.name)) asset.name = path.Substring(path.LastIndexOf('/') + 1);
             Engine.assets.Add(new KeyValuePair<string, Object>(path, asset));
         }
 
@@ -59,7 +59,6 @@ namespace UnityEngine
             Engine.scenes.Clear();
             Engine.coroutines.Clear();
             Engine.destroyQueue.Clear();
-            Engine.delayed.Clear();
             Engine.pendingStarts.Clear();
             Engine.pendingLoad = null;
             Engine.fixedAccumulator = 0f;
@@ -81,7 +80,6 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
-        internal static readonly List<KeyValuePair<float, Object>> delayed = new List<KeyValuePair<float, Object>>();
         internal static List<MonoBehaviour> pendingStarts = new List<MonoBehaviour>();
         internal static AsyncOperation pendingLoad;
         static int hold;
@@ -101,6 +99,12 @@ namespace UnityEngine
 
         internal static void Refresh(Component c)
         {
+            var source = c as AudioSource;
+            if (source != null && !source.awoken && Application.isPlaying && hold == 0 && !c.gameObject.isAsset && source.enabled && c.gameObject.activeInHierarchy)
+            {
+                source.awoken = true;
+                if (source.playOnAwake && source.clip != null) source.Play();
+            }
             var mb = c as MonoBehaviour;
             if (mb == null) return;
             if (Live(mb) && !mb.awoken)
@@ -208,23 +212,13 @@ namespace UnityEngine
         internal static void Frame(float seconds)
         {
             float delta = Math.Min(seconds * Time.timeScale, Time.maximumDeltaTime);
-            Time.unscaledDeltaTime = seconds;
             Time.time += delta;
             Time.frameCount++;
-            foreach (var d in delayed.ToArray())
-            {
-                if (d.Key <= Time.time)
-                {
-                    delayed.Remove(d);
-                    Object.Destroy(d.Value);
-                }
-            }
             RunStarts();
             fixedAccumulator += delta;
             while (fixedAccumulator >= Time.fixedDeltaTime)
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
-                Time.fixedTime += Time.fixedDeltaTime;
                 Time.inFixedStep = true;
                 Broadcast("FixedUpdate");
                 Physics.Step(Time.fixedDeltaTime);
@@ -262,8 +256,6 @@ namespace UnityEngine
         }
 
         // ---- destroy ----
-        internal static void DestroyLater(Object obj, float t) { delayed.Add(new KeyValuePair<float, Object>(Time.time + t, obj)); }
-
         static void ProcessDestroys()
         {
             while (destroyQueue.Count > 0)

@@ -15,12 +15,11 @@ namespace UnityEngine
     {
         public string name;
         public AnimationClip clip;
-        public float time, speed = 1f, weight;
+        public float time, speed = 1f;
         public int layer;
         public bool enabled;
         public float length { get { return clip.length; } }
-        internal readonly List<Transform> mixing = new List<Transform>();
-        public void AddMixingTransform(Transform mix) { mixing.Add(mix); }
+        public void AddMixingTransform(Transform mix) { }
     }
 
     public class Animation : Behaviour
@@ -41,7 +40,7 @@ namespace UnityEngine
             base.CopyFrom(source, remap);
             foreach (var s in ((Animation)source).states)
             {
-                states.Add(new AnimationState { name = s.name, clip = s.clip, time = s.time, speed = s.speed, weight = s.weight, layer = s.layer, enabled = s.enabled });
+                states.Add(new AnimationState { name = s.name, clip = s.clip, time = s.time, speed = s.speed, layer = s.layer, enabled = s.enabled });
             }
         }
 
@@ -52,7 +51,6 @@ namespace UnityEngine
             if (state == null) return false;
             foreach (var s in states.Where(s => s.layer == state.layer)) s.enabled = false;
             state.enabled = true;
-            state.weight = 1f;
             return true;
         }
         public void Stop()
@@ -68,7 +66,6 @@ namespace UnityEngine
             var state = this[animation];
             if (state == null) return;
             state.enabled = true;
-            state.weight = targetWeight;
         }
         public void Sample() { }
 
@@ -92,16 +89,12 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f, spatialBlend, maxDistance = 500f, time;
-        public bool loop;
+        public float volume = 1f, pitch = 1f, spatialBlend, maxDistance = 500f;
+        public bool loop, playOnAwake = true;
+        [NonSerialized] internal bool awoken;
         public AudioRolloffMode rolloffMode;
         public bool isPlaying { get; private set; }
-        public void Play()
-        {
-            isPlaying = true;
-            time = 0f;
-        }
-        public void Stop() { isPlaying = false; }
+        public void Play() { isPlaying = true; }
     }
 
     public class AudioListener : Behaviour { }
@@ -188,8 +181,7 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         public float emissionRate = 10f, startLifetime = 5f;
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
+        public void Play() { }
     }
 
     public class Light : Behaviour { }

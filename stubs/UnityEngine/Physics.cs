@@ -58,10 +58,8 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled = true;
         public bool isTrigger;
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
-        public Bounds bounds { get { return Box(); } }
         internal virtual Bounds Box() { return new Bounds(transform.position, Vector3.zero); }
         internal virtual bool Raycast(Ray ray, out float distance, out Vector3 normal)
         {
@@ -149,8 +147,6 @@ namespace UnityEngine
     {
         public Vector3 relativeVelocity { get; internal set; }
         public Collider collider { get; internal set; }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-        public GameObject gameObject { get { return collider.gameObject; } }
         public ContactPoint[] contacts { get; internal set; }
     }
 
@@ -196,7 +192,7 @@ namespace UnityEngine
                 foreach (var c in go.components)
                 {
                     var col = c as Collider;
-                    if (col != null && col.enabled && !col.destroyed) list.Add(col);
+                    if (col != null && !col.destroyed) list.Add(col);
                 }
             }
             return list;

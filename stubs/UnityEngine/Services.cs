@@ -15,18 +15,16 @@ namespace UnityEngine
         internal static bool inFixedStep;
         internal static float frameDeltaTime;
         public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : frameDeltaTime; } }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime = 0.02f;
         public static float maximumDeltaTime = 0.3333333f;
         public static float timeScale = 1f;
         public static float time { get; internal set; }
-        public static float fixedTime { get; internal set; }
         public static int frameCount { get; internal set; }
 
         internal static void Reset()
         {
             inFixedStep = false;
-            frameDeltaTime = unscaledDeltaTime = time = fixedTime = 0f;
+            frameDeltaTime = time = 0f;
             frameCount = 0;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
