@@ -91,7 +91,7 @@ namespace UnityEngine
         }
 
         // ---- lifecycle ----
-        static bool Live(MonoBehaviour mb)
+        static bool Live(Behaviour mb)
         {
             var go = mb.gameObject;
             return Application.isPlaying && hold == 0 && !go.isAsset && !mb.destroyed && !go.destroyed && go.activeInHierarchy;
@@ -100,7 +100,7 @@ namespace UnityEngine
         internal static void Refresh(Component c)
         {
             var source = c as AudioSource;
-            if (source != null && !source.awoken && Application.isPlaying && hold == 0 && !c.gameObject.isAsset && source.enabled && c.gameObject.activeInHierarchy)
+            if (source != null && !source.awoken && Live(source) && source.enabled)
             {
                 source.awoken = true;
                 if (source.playOnAwake && source.clip != null) source.Play();
