@@ -46,7 +46,11 @@ namespace FeedAndGrow
             while (!Host.QuitRequested)
             {
                 string line;
-                if (lines.TryTake(out line, 0)) commands.Run(line);
+                if (lines.TryTake(out line, 0))
+                {
+                    try { commands.Run(line); }
+                    catch (Exception e) { Console.WriteLine("bad command: " + line + " (" + e.Message + ")"); }
+                }
                 else if (lines.IsCompleted) commands.Run("quit");
                 else RealTime(0f);
             }
@@ -91,8 +95,9 @@ namespace FeedAndGrow
             {
                 case "click":
                     advance(0f); // as in a frame: what was made last frame has started
-                    var item = Find<tk2dUIItem>(line.Substring(6).Trim());
-                    if (item == null) Console.WriteLine("nothing to click: " + line.Substring(6).Trim());
+                    var target = line.Trim().Substring(5).Trim();
+                    var item = target.Length > 0 ? Find<tk2dUIItem>(target) : null;
+                    if (item == null) Console.WriteLine("nothing to click: " + target);
                     else item.SimulateClick();
                     advance(0f);
                     break;

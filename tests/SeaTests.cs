@@ -88,6 +88,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AFishWithFullEnergySprintsToFarFood()
+        {
+            using (var game = Game.Reef())
+            {
+                var meat = Spawn("Food/Meat");
+                var bibos = Alone<Bibos>(game, meat);
+                meat.transform.position = new Vector3(240f, -20f, 244f);
+                bibos.Energy = 1f;
+                for (int i = 0; i < 90 && !bibos.IsSprinting; i++) game.Run(Game.Step);
+                Assert.True(bibos.IsSprinting);
+            }
+        }
+
+        [Fact]
         public void AFishLeavesFoodItDoesNotEat()
         {
             using (var game = Game.Reef())

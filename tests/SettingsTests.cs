@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.GameLogic.UI.Settings;
@@ -49,6 +50,8 @@ namespace Tests
                 Assert.Contains("ControlsPanel/Forward/Key: UpArrow", screen);
                 Assert.Contains("ControlsPanel/Backward/Key: S", screen);
                 Assert.Equal((int)KeyCode.UpArrow, PlayerPrefs.GetInt("Controls/Forward", 0));
+                game.Do("click Backward", "click Backward", "key Z");
+                Assert.Contains("ControlsPanel/Backward/Key: S", game.Screen());
 
                 game.Do("click Play", "click Reef", "wait 1", "click Spectate");
                 var camera = InGameCamera.Instance.transform;
@@ -107,6 +110,8 @@ namespace Tests
                 Assert.Matches("text UI/FPS: FPS: [0-9]+", game.Screen());
                 Assert.True(InGameCamera.Instance.GetComponent<Bloom>().enabled);
                 Assert.True(Commands.Find<LightInstance>("Map/Light") != null);
+                game.Do("click Back", "wait 0.5");
+                Assert.Null(typeof(Graphics).GetField("OnQualityChange", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
             }
 
             var prefs = Prefs(() =>

@@ -49,6 +49,7 @@ namespace Assets.Code.UI
 
             if (LoadingScreen.OnLoad != null){
                 LoadingScreen.OnLoad();
+                LoadingScreen.OnLoad = null;
             }
 
             LoadingBarSprite.dimensions = new Vector2(800.0f, LoadingBarSprite.dimensions.y);

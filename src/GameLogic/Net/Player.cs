@@ -51,7 +51,7 @@ namespace Assets.Code.GameLogic.Net
         {
             for (int i = 0; i < 100; i++)
             {
-                if (socket != null && socket.Connected)
+                if (socket != null && socket.Connected && ServerConnection != null)
                 {
                     if (OnConnect != null)
                         OnConnect();
@@ -66,6 +66,8 @@ namespace Assets.Code.GameLogic.Net
                 OnFailedToConnect();
             OnFailedToConnect = null;
             thread.Abort();
+            if (socket != null)
+                socket.Close();
         }
 
         void Update()

@@ -614,6 +614,7 @@ namespace Assets.Code {
                     Monosingleton<Audiomanager>.Instance.PlaySoundEffect("Hit3", Position, 0.3f);
                 }
                 Destroy(_joint);
+                OnBreakForce = null;
                 TargetRotation = transform.rotation;
             }
 
@@ -725,11 +726,11 @@ namespace Assets.Code {
                     }
                     return;
                 }
-                if ( r > 2f * this.Scale && Energy > 90 ) {
+                if ( r > 2f * this.Scale && Energy > 0.9f ) {
                     IsSwimming = true;
                     IsSprinting = true;
                 }
-                else if ( Energy < 20 ) {
+                else if ( Energy < 0.2f ) {
                     IsSprinting = false;
                 }
                 if ( r <= 5f * this.Scale ) {

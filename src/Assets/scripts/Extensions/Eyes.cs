@@ -38,10 +38,9 @@ namespace Assets.Code.Things.Extensions
             {
                 defaultEulers = transform.localEulerAngles;
 
-                Main.AddEye(this);
-
                 if (Main != null)
                 {
+                    Main.AddEye(this);
                     DefaultSize = transform.localScale;
                     transform.localScale = NormalScale();
                     Main.OnGrow += (f) =>

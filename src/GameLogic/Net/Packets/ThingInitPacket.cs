@@ -21,6 +21,7 @@ namespace Assets.Code.GameLogic.Net.Packets
             {
                 Debug.LogError("Missing ResourceReference on: " + thing.name);
                 Application.Quit();
+                return;
             }
             reference = res.path;
             position = thing.Position;

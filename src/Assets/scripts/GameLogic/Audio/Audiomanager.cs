@@ -67,6 +67,7 @@ namespace Assets.Code.GameLogic.Audio
             catch (KeyNotFoundException)
             {
                 Debug.LogError("Not found audio: " + name);
+                e.clip = null;
             }
             e.spatialBlend = 1;
             e.rolloffMode = AudioRolloffMode.Linear;

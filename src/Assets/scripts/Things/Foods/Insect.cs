@@ -26,7 +26,7 @@ namespace Assets.Code.Things.Foods
 
         void OnTriggerEnter(Collider other)
         {
-            var thing = other.attachedRigidbody.GetComponent<LivingEntity>();
+            var thing = other.attachedRigidbody == null ? null : other.attachedRigidbody.GetComponent<LivingEntity>();
             if (thing != null && thing.EatsInsects)
             {
                 var scale = Mathf.Clamp(0.1f + thing.Scale * thing.rigidbody.velocity.magnitude / 200, 0, _scale);

@@ -26,7 +26,7 @@ namespace Assets.Code.Things.Foods
 
         void OnTriggerEnter(Collider other)
         {
-            var thing = other.attachedRigidbody.GetComponent<LivingEntity>();
+            var thing = other.attachedRigidbody == null ? null : other.attachedRigidbody.GetComponent<LivingEntity>();
             if (thing != null && thing.EatsPlancton)
             {
                 var scale = Mathf.Clamp(0.05f + thing.Scale * thing.rigidbody.velocity.magnitude / 100, 0, _scale);

@@ -37,6 +37,10 @@ namespace Assets.Code.GameLogic.UI.Settings
             {
                 Select();
             }
+            else
+            {
+                _inselect = null;
+            }
         }
 
         private void Update()

@@ -31,7 +31,7 @@ namespace Assets.Code.GameLogic.Things.Group
         public Fish Leader { get { return _leader; } private set {_leader = value; } }
         public void AddFish(Fish f)
         {
-            if (_fishes.Count > MAX)
+            if (_fishes.Count >= MAX)
                 return;
             _fishes.Add(f);
             f.Group = this;

@@ -8,6 +8,16 @@ public class LightInstance : MonoBehaviour
     {
         gameObject.SetActive(Graphics.Quality > QualityLevel.Good);
 
-        Graphics.OnQualityChange += (Q) => gameObject.SetActive(Q > QualityLevel.Good);
+        Graphics.OnQualityChange += OnQualityChange;
+    }
+
+    void OnQualityChange(QualityLevel Q)
+    {
+        gameObject.SetActive(Q > QualityLevel.Good);
+    }
+
+    void OnDestroy()
+    {
+        Graphics.OnQualityChange -= OnQualityChange;
     }
 }

@@ -17,7 +17,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
         {
             RaycastHit hit;
             if (UnityEngine.Random.Range(0f, 100f) < 70f * Gameplay.Speed)
-                if (Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1))), out hit, 2.5f * Scale + 1 + Magnitude, 1 << 8))
+                if (Physics.Raycast(new Ray(Position, Forward + new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f))), out hit, 2.5f * Scale + 1 + Magnitude, 1 << 8))
                 {
                     var normal = hit.normal;
 
