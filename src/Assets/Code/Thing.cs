@@ -13,7 +13,7 @@ namespace Assets.Code
 
 		public void Remove()
 		{
-			if ((bool)Monosingleton<Player>.Exists)
+			if (Monosingleton<Player>.Exists)
 			{
 				return;
 			}

@@ -1,11 +1,7 @@
 using UnityEngine;
 
-#pragma warning disable
 using Assets.Code.GameLogic.Things.Crabs;
 using Assets.Code.Maps;
-#pragma warning restore
-
-using EntityAction = Assets.Code.GameLogic.Things.Actions.ThingAction;
 
 namespace Assets.Code.GameLogic.Things.Actions
 {
@@ -32,9 +28,9 @@ namespace Assets.Code.GameLogic.Things.Actions
             {
                 if(Thing._joint.connectedBody != null)
                 {
-                    ActiveThing t = (Thing._joint as Joint).connectedBody.GetComponent<ActiveThing>();
+                    ActiveThing t = Thing._joint.connectedBody.GetComponent<ActiveThing>();
                     if (t == null)
-                        t = (Thing._joint as Joint).connectedBody.GetComponentInParent<ActiveThing>();
+                        t = Thing._joint.connectedBody.GetComponentInParent<ActiveThing>();
                     Thing.Bitten.Remove(t);
                     t.Bitten.Remove(Thing);
                 }

@@ -3,7 +3,6 @@ using UnityEngine;
 using Assets.Code.GameLogic.Things.Actions;
 using Assets.Code.GameLogic.Things.Crabs;
 
-using History = Assets.Code.GameLogic.Things.Actions.ThingAction;
 using System.Collections.Generic;
 
 namespace Assets.Code.GameLogic.Things.Crabs

@@ -1,7 +1,5 @@
 using UnityEngine;
-#pragma warning disable
 using Assets.Code.GameLogic.Things.Crabs;
-#pragma warning restore
 
 namespace Assets.Code.GameLogic.Things.Extensions
 {

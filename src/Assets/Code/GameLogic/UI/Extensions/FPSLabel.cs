@@ -42,7 +42,7 @@ namespace Assets.Code.GameLogic.UI.Extensions
 		{
 			frameCount += 1f;
 			dt += Time.deltaTime;
-			if ((double)dt > 1.0 / (double)updateRate)
+			if (dt > 1f / updateRate)
 			{
 				fps = frameCount / dt;
 				frameCount = 0f;
