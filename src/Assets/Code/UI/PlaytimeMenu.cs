@@ -18,8 +18,6 @@ namespace Assets.Code.UI
 
         private void Start()
         {
-            bool wasActive = transform.GetChild(0).gameObject.activeSelf;
-
             PlaytimeBar.Instance.gameObject.SetActive(false);
             Cursor.lockState = CursorLockMode.None;
         }

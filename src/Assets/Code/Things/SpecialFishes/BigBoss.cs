@@ -22,17 +22,14 @@ namespace Assets.Code.Things.SpecialFishes
                     if (UnityEngine.Random.Range(0f, 100f) > 90f)
                         break;
 
-
-                    var thingToOverride = thing;
-
-                    if (thingToOverride != null && thingToOverride != this && thingToOverride is LivingEntity)
+                    if (thing != null && thing != this && thing is LivingEntity)
                     {
-                        var fish = thingToOverride as LivingEntity;
+                        var fish = thing as LivingEntity;
 
                         if (fish.Scale < minFishSize)
                             continue;
 
-                        TargetToEat = thingToOverride;
+                        TargetToEat = thing;
                         break;
                     }
 

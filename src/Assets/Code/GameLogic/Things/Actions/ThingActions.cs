@@ -19,9 +19,7 @@ namespace Assets.Code.GameLogic.Things.Actions
 
         public static ThingAction Spawn(ThingAction.Type t)
         {
-            var thingaction = dic[t];
-            var go = (Object.Instantiate(thingaction.gameObject) as GameObject).GetComponent<ThingAction>();
-            return go;
+            return (Object.Instantiate(dic[t].gameObject) as GameObject).GetComponent<ThingAction>();
         }
     }
 }

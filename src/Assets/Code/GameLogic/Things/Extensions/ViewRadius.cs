@@ -58,12 +58,11 @@ namespace Assets.Code.GameLogic.Things.Extensions
 
                     foreach (var thing in Main.Branch.ObjectsVisible)
                     {
-                        var thingCache = thing;
-                        if (thingCache != null && thingCache != Main && 
-                            Vector3.Distance(thingCache.Position, Main.Position) < Main.GroupRange && !thingsIn.Contains(thingCache))
+                        if (thing != null && thing != Main && 
+                            Vector3.Distance(thing.Position, Main.Position) < Main.GroupRange && !thingsIn.Contains(thing))
                         {
-                            thingsIn.Add(thingCache);
-                            Main.Confront(thingCache);
+                            thingsIn.Add(thing);
+                            Main.Confront(thing);
                         }
                     }
                 }

@@ -28,7 +28,6 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             base.DealDamage(thing, damage);
             if (thing != null)
             {
-                RaycastHit hit;
                 var b = Instantiate(Resources.Load("Effects/Blood" + (int)(thing.Scale / 2 + Scale / 2))) as GameObject;
                 b.transform.parent = thing.transform;
                 b.transform.localPosition = Vector3.zero;

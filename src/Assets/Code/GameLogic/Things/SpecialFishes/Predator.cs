@@ -31,7 +31,6 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             if (thing is Fish)
                 try
                 {
-                    RaycastHit hit;
                     var b = Instantiate(Resources.Load("Effects/Blood" + (int)(thing.Scale / 2 + Scale / 2))) as GameObject;
                     b.transform.parent = thing.transform;
                     b.transform.localPosition = Vector3.zero;

@@ -15,7 +15,7 @@ namespace Assets.Code.GameLogic.UI.Settings
             {
                 _tickRate = Mathf.Clamp01(value);
                 Time.fixedDeltaTime = 0.1f - 0.066f * _tickRate;
-                Speed = Time.fixedDeltaTime / 1 * 20f;
+                Speed = Time.fixedDeltaTime * 20f;
 
                 Debug.Log("Speed: " + Speed);
                 PlayerPrefs.SetFloat("TickRate", value);
@@ -54,7 +54,7 @@ namespace Assets.Code.GameLogic.UI.Settings
             {
                 Time.fixedDeltaTime = Mathf.Clamp(deltaTime, 0.033f, 1f / 10f);
 
-                Speed = Time.fixedDeltaTime / 1 * 20f;
+                Speed = Time.fixedDeltaTime * 20f;
             }
         }
     }
