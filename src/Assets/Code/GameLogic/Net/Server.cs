@@ -45,20 +45,20 @@ namespace Assets.Code.GameLogic.Net
                                           var at = thing as ActiveThing;
                                           if (at != null)
                                           {
-                                              var account = new ThingInitPacket(at);
+                                              var initPacket = new ThingInitPacket(at);
                                               foreach (var item in Clients)
                                               {
                                                   if (item.HasLoadedMap)
-                                                      item.AddPacket(account);
+                                                      item.AddPacket(initPacket);
                                               }
 
                                               at.OnScale += (f) =>
                                                                 {
-                                                                    var account2 = new ThingScalePacket(at);
+                                                                    var scalePacket = new ThingScalePacket(at);
                                                                     foreach (var item in Clients)
                                                                     {
                                                                         if (item.HasLoadedMap)
-                                                                            item.AddPacket(account2);
+                                                                            item.AddPacket(scalePacket);
                                                                     }
                                                                 };
 
@@ -67,11 +67,11 @@ namespace Assets.Code.GameLogic.Net
                                                   var le = at as LivingEntity;
                                                   le.OnCast += (type, b) =>
                                                                    {
-                                                                       var account3 = new ThingActionPacket(le, type, b);
+                                                                       var actionPacket = new ThingActionPacket(le, type, b);
                                                                        foreach (var item in Clients)
                                                                        {
                                                                            if (item.HasLoadedMap)
-                                                                               item.AddPacket(account3);
+                                                                               item.AddPacket(actionPacket);
                                                                        }
                                                                    };
                                               }
@@ -81,11 +81,11 @@ namespace Assets.Code.GameLogic.Net
                                          {
                                              if (thing is ActiveThing)
                                              {
-                                                 var account = new ThingDestroyPacket((thing as ActiveThing));
+                                                 var destroyPacket = new ThingDestroyPacket((thing as ActiveThing));
                                                  foreach (var item in Clients)
                                                  {
                                                      if (item.HasLoadedMap)
-                                                         item.AddPacket(account);
+                                                         item.AddPacket(destroyPacket);
                                                  }
                                              }
                                          };
@@ -119,17 +119,12 @@ namespace Assets.Code.GameLogic.Net
 
             // SEND ACTIONS ==========
             var actions = new List<PacketForPlayer>();
-            float sendBytes = Time.time;
 
             foreach (var item in Map.Instance.ActiveThings)
             {
                 if (item != null && item.WasUpdate)
                 {
-                    PacketForPlayer packet = null;
-
-                    packet = new ThingUpdatePacket(item);
-
-                    actions.Add(packet);
+                    actions.Add(new ThingUpdatePacket(item));
 
                     item.ClearUpdate();
                 }
