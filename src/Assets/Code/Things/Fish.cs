@@ -196,7 +196,7 @@ namespace Assets.Code.Things
                         otherFish.Group.AddFish(this);
                     }
                 }
-                else if (otherFish.Group != null && otherFish.Group.Fishes.Count + Group.Fishes.Count <= 7)
+                else if (otherFish.Group != null && otherFish.Group.Fishes.Count + Group.Fishes.Count <= FishGroup.MAX)
                 {
                     FishGroup.MergeGroups(Group, otherFish.Group);
                 }
