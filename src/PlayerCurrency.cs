@@ -25,11 +25,11 @@ public class PlayerCurrency : MonoBehaviour
 			{
 				if (Instance != null)
 				{
-					int num = value - _amount;
-					tk2dTextMesh lab = Object.Instantiate((num > 0) ? Instance.Plus.gameObject : Instance.Minus.gameObject).GetComponent<tk2dTextMesh>();
-					lab.text = ((num > 0) ? "+" : string.Empty) + num;
+					int difference = value - _amount;
+					tk2dTextMesh lab = Object.Instantiate((difference > 0) ? Instance.Plus.gameObject : Instance.Minus.gameObject).GetComponent<tk2dTextMesh>();
+					lab.text = ((difference > 0) ? "+" : string.Empty) + difference;
 					lab.transform.parent = Instance.transform;
-					lab.transform.localPosition = ((num > 0) ? Instance.Plus.transform.localPosition : Instance.Minus.transform.localPosition);
+					lab.transform.localPosition = ((difference > 0) ? Instance.Plus.transform.localPosition : Instance.Minus.transform.localPosition);
 					lab.gameObject.SetActive(value: true);
 					lab.StartCoroutine(Ease._Vector3(lab.transform.localPosition, lab.transform.localPosition + Vector3.up * 2f, 0.75f, EaseType.InOut, delegate(Vector3 vector3)
 					{

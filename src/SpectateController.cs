@@ -20,28 +20,28 @@ public class SpectateController : MonoBehaviour
 
 	private void Update()
 	{
-		if (true != Assets.Code.UI.PlaytimeMenu.STATE)
+		if (!Assets.Code.UI.PlaytimeMenu.STATE)
 		{
 			return;
 		}
-		Quaternion rhs = Quaternion.Euler(new Vector3(0f - Input.GetAxis("Mouse Y"), Input.GetAxis("Mouse X"), 0f));
-		Quaternion quaternion = base.transform.rotation;
-		targetRotation *= rhs;
+		Quaternion mouseTurn = Quaternion.Euler(new Vector3(-Input.GetAxis("Mouse Y"), Input.GetAxis("Mouse X"), 0f));
+		Quaternion rotation = base.transform.rotation;
+		targetRotation *= mouseTurn;
 		Vector3 eulerAngles = targetRotation.eulerAngles;
 		eulerAngles.z = 0f;
 		targetRotation = Quaternion.Lerp(targetRotation, Quaternion.Euler(eulerAngles), Time.deltaTime);
-		base.transform.rotation = Quaternion.Lerp(quaternion, targetRotation, Time.deltaTime * 3f);
+		base.transform.rotation = Quaternion.Lerp(rotation, targetRotation, Time.deltaTime * 3f);
 		if (Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Forward)))
 		{
-			targetPosiion += base.transform.forward * Time.deltaTime * (float)((!Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint))) ? 1 : 3) * 2f;
+			targetPosiion += base.transform.forward * Time.deltaTime * ((!Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint))) ? 1 : 3) * 2f;
 		}
 		if (Input.GetKey(KeyCode.A))
 		{
-			targetPosiion += base.transform.right * Time.deltaTime * (float)((!Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint))) ? 1 : 3) * -2f;
+			targetPosiion += base.transform.right * Time.deltaTime * ((!Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint))) ? 1 : 3) * -2f;
 		}
 		if (Input.GetKey(KeyCode.D))
 		{
-			targetPosiion += base.transform.right * Time.deltaTime * (float)((!Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint))) ? 1 : 3) * 2f;
+			targetPosiion += base.transform.right * Time.deltaTime * ((!Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint))) ? 1 : 3) * 2f;
 		}
 		if (Input.GetKey((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Backward)) && !Monosingleton<Assets.Code.GameLogic.Net.Player>.Exists)
 		{

@@ -189,12 +189,11 @@ namespace Assets.Code
         {
         }
 
-        public virtual void Grow(float damage)
+        public virtual void Grow(float amount)
         {
-            float k = damage;
-            this.Scale += k;
+            this.Scale += amount;
             if (this.OnGrow != null)
-                this.OnGrow(k);
+                this.OnGrow(amount);
         }
         public virtual void TakeDamage(float damage, ActiveThing attacker)
         {

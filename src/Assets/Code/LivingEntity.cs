@@ -444,9 +444,9 @@ namespace Assets.Code {
             damage = damage * (0.1f + DamageStat);
             base.DealDamage(thing, damage);
         }
-        public override void Grow(float damage) {
-            damage = damage * (1f + GrowthBonus);
-            base.Grow(damage);
+        public override void Grow(float amount) {
+            amount = amount * (1f + GrowthBonus);
+            base.Grow(amount);
         }
         protected void OnDisable() {
             StopAllCoroutines();
@@ -706,16 +706,15 @@ namespace Assets.Code {
             if ( TargetToEat != null ) {
                 var n = TargetToEat.Position - this.Position;
                 var r = n.magnitude;
-                RaycastHit sharkHit;
-                if ( UnityEngine.Random.Range(0, 100) < 10 * Settings.Gameplay.Speed && Physics.Raycast(new Ray(this.Position, n.normalized), out sharkHit, r, 256)) {
+                RaycastHit hit;
+                if ( UnityEngine.Random.Range(0, 100) < 10 * Settings.Gameplay.Speed && Physics.Raycast(new Ray(this.Position, n.normalized), out hit, r, 256)) {
                     TargetToEat = null;
                     return;
                 }
                 if ( UnityEngine.Random.Range(0, 100) < 33 * Skill * Settings.Gameplay.Speed ) {
                     TargetRotation = Quaternion.LookRotation(n, Vector3.up);
                 }
-                var f = 35f;
-                if ( Vector3.Angle(Forward, TargetToEat.Position - Position) > f ) {
+                if ( Vector3.Angle(Forward, TargetToEat.Position - Position) > 35f ) {
                     if ( TargetToEat is Food || TargetToEat.Scale < Scale * 0.35f ) {
                         Cast(DamageAction, false);
                         Cast(ConsumeAction, true);
@@ -787,8 +786,8 @@ namespace Assets.Code {
                 if ( f is GameLogic.Things.Foods.Bumph && !EatsBumphs ) continue;
                 var n = f.Position - this.Position;
                 var r = n.magnitude;
-                RaycastHit sharkHit;
-                if ( Physics.Raycast(new Ray(this.Position, n.normalized), out sharkHit, r, 256) ) {
+                RaycastHit hit;
+                if ( Physics.Raycast(new Ray(this.Position, n.normalized), out hit, r, 256) ) {
                     continue;
                 }
                 TargetToEat = f;

@@ -215,9 +215,9 @@ namespace Assets.Code
             #endregion
         }
 
-        public void Grow(float damage)
+        public void Grow(float amount)
         {   
-            BonusROOT.Instance.Show(Color.green, "+" + (int)(damage*1000) / 10f);
+            BonusROOT.Instance.Show(Color.green, "+" + (int)(amount*1000) / 10f);
         }
 
         public void DealDamage(ActiveThing thing, float damage)

@@ -95,9 +95,9 @@ namespace Assets.Code.UI
 			if (Pos == Position.Left)
 			{
 				tk2dCameraAnchor[] componentsInChildren = GetComponentsInChildren<tk2dCameraAnchor>();
-				foreach (tk2dCameraAnchor tk2dCameraAnchor in componentsInChildren)
+				foreach (tk2dCameraAnchor anchor in componentsInChildren)
 				{
-					tk2dCameraAnchor.gameObject.SetActive(value: false);
+					anchor.gameObject.SetActive(value: false);
 				}
 			}
 		}
@@ -143,11 +143,11 @@ namespace Assets.Code.UI
 			{
 				Show(NextAnchor);
 				tk2dCameraAnchor[] componentsInChildren = NextAnchor.GetComponentsInChildren<tk2dCameraAnchor>();
-				foreach (tk2dCameraAnchor tk2dCameraAnchor in componentsInChildren)
+				foreach (tk2dCameraAnchor anchor in componentsInChildren)
 				{
-					if (tk2dCameraAnchor != NextAnchor)
+					if (anchor != NextAnchor)
 					{
-						Hide(tk2dCameraAnchor);
+						Hide(anchor);
 					}
 				}
 			}

@@ -33,11 +33,11 @@ namespace Assets.Code.Things.SpecialFishes
                 {
                     if (UnityEngine.Random.Range(0, 100) < 50)
                     {
-                        var otherRaptorSpy = fish as Raptor;
-                        if (otherRaptorSpy == null || otherRaptorSpy.state == State.Killing || otherRaptorSpy.state == State.StunnedOrSleeping)
+                        var otherRaptor = fish as Raptor;
+                        if (otherRaptor == null || otherRaptor.state == State.Killing || otherRaptor.state == State.StunnedOrSleeping)
                             continue;
-                        otherRaptorSpy.state = State.Killing;
-                        otherRaptorSpy.TargetToEat = thing;
+                        otherRaptor.state = State.Killing;
+                        otherRaptor.TargetToEat = thing;
                     }
 
                 }

@@ -27,7 +27,7 @@ namespace Assets.Code.UI.Extensions
 				}
 			}
 			exampleButton.gameObject.SetActive(value: true);
-			Vector3 a = Vector3.zero;
+			Vector3 offset = Vector3.zero;
 			List<LivingEntity> list = new List<LivingEntity>();
 			list.AddRange(Resources.LoadAll<LivingEntity>("NPCS"));
 			list.Sort(delegate(LivingEntity fish, LivingEntity fish1)
@@ -36,17 +36,17 @@ namespace Assets.Code.UI.Extensions
 			});
 			foreach (LivingEntity item in list)
 			{
-				if (Map.Instance.ActiveSpawns.ContainsKey(item) && !(item == null) && item.IsPlayable)
+				if (Map.Instance.ActiveSpawns.ContainsKey(item) && item != null && item.IsPlayable)
 				{
-					bool flag = item is Predator;
-					bool flag2 = item is Crab;
-					if ((flag && Predators) || (flag2 && Crabs))
+					bool isPredator = item is Predator;
+					bool isCrab = item is Crab;
+					if ((isPredator && Predators) || (isCrab && Crabs))
 					{
 						FishSelectButton component = UnityEngine.Object.Instantiate(exampleButton.gameObject).GetComponent<FishSelectButton>();
 						component.transform.parent = exampleButton.transform.parent;
-						component.transform.localPosition = exampleButton.transform.localPosition + a;
+						component.transform.localPosition = exampleButton.transform.localPosition + offset;
 						component.transform.localScale = Vector3.one;
-						a += new Vector3(0f, -3f, 0f);
+						offset += new Vector3(0f, -3f, 0f);
 						component.ThisLivingEntity = item;
 						component.PriceLabel.text = ((item.Cost != 0) ? (string.Empty + item.Cost) : "Free");
 						if (PlayerCurrency.Amount < item.Cost)
@@ -62,26 +62,26 @@ namespace Assets.Code.UI.Extensions
 							component.PriceLabel.color = Color.green;
 						}
 						component.GetComponent<tk2dTextMesh>().text = item.name;
-						GameObject gameObject2 = UnityEngine.Object.Instantiate(item.transform.GetChild(0).gameObject);
-						gameObject2.transform.parent = component.transform;
-						gameObject2.transform.localScale = Vector3.one * 3f;
-						gameObject2.transform.localEulerAngles = new Vector3(0f, 0f, 0f);
-						gameObject2.transform.localPosition = new Vector3(-2f, 0f, 10f);
-						gameObject2.GetComponent<Animation>().Play("Idle");
+						GameObject model = UnityEngine.Object.Instantiate(item.transform.GetChild(0).gameObject);
+						model.transform.parent = component.transform;
+						model.transform.localScale = Vector3.one * 3f;
+						model.transform.localEulerAngles = new Vector3(0f, 0f, 0f);
+						model.transform.localPosition = new Vector3(-2f, 0f, 10f);
+						model.GetComponent<Animation>().Play("Idle");
 
-                        Transform[] objects = gameObject2.GetComponentsInChildren<Transform>(true);
+                        Transform[] objects = model.GetComponentsInChildren<Transform>(true);
 						foreach (Transform transform2 in objects)
 						{
 							transform2.gameObject.layer = exampleButton.gameObject.layer;
 						}
 
-                        LODGroup[] lods = gameObject2.GetComponentsInChildren<LODGroup>(true);
+                        LODGroup[] lods = model.GetComponentsInChildren<LODGroup>(true);
                         foreach (LODGroup lod in lods)
                         {
                             Transform transform = lod.transform.GetChild(0);
                             transform.parent = lod.transform.parent;
-                            transform.transform.localPosition = Vector3.zero;
-                            transform.transform.localScale = Vector3.one;
+                            transform.localPosition = Vector3.zero;
+                            transform.localScale = Vector3.one;
                             UnityEngine.Object.Destroy(lod.gameObject);
                         }
                     }

@@ -35,11 +35,11 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {   
                 if (UnityEngine.Random.Range(0,100) < 50)
                 {
-                    var otherBibosReally = fish as Bibos;
-                    if (otherBibosReally == null || Vector3.Distance(Position, otherBibosReally.Position) > 15 || otherBibosReally.state == State.Killing || otherBibosReally.IsContolledExternaly)
+                    var otherBibos = fish as Bibos;
+                    if (otherBibos == null || Vector3.Distance(Position, otherBibos.Position) > 15 || otherBibos.state == State.Killing || otherBibos.IsContolledExternaly)
                          continue;
-                    otherBibosReally.state = State.Killing;
-                    otherBibosReally.TargetToEat = Attacker;
+                    otherBibos.state = State.Killing;
+                    otherBibos.TargetToEat = Attacker;
                 }
                 
             }

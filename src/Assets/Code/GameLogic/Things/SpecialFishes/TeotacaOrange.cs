@@ -32,11 +32,11 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 {
                     if (UnityEngine.Random.Range(0, 100) < 50)
                     {
-                        var otherTeotacaSpy = fish as TeotacaOrange;
-                        if (otherTeotacaSpy == null || otherTeotacaSpy.state == State.Killing || otherTeotacaSpy.state == State.StunnedOrSleeping)
+                        var otherTeotaca = fish as TeotacaOrange;
+                        if (otherTeotaca == null || otherTeotaca.state == State.Killing || otherTeotaca.state == State.StunnedOrSleeping)
                             continue;
-                        otherTeotacaSpy.state = State.Killing;
-                        otherTeotacaSpy.TargetToEat = thing;
+                        otherTeotaca.state = State.Killing;
+                        otherTeotaca.TargetToEat = thing;
                     }
 
                 }
