@@ -26,12 +26,12 @@ public class Eat : Assets.Code.GameLogic.Things.Actions.ThingAction
         base.FixedUpdate();
         if (this.Thing._eater.thingsIn.Count > 0)
         {
-            bool Null = false;
+            bool removeNulls = false;
             foreach (var thing in this.Thing._eater.thingsIn)
             {
                 if (thing == null)
                 {
-                    Null = true;
+                    removeNulls = true;
                 }
                 else if (!Assets.Code.Generic.Monosingleton<Assets.Code.GameLogic.Net.Player>.Exists && !this.Thing.IsNetworkPlayer)
                 {
@@ -42,7 +42,7 @@ public class Eat : Assets.Code.GameLogic.Things.Actions.ThingAction
                     Assets.Code.Generic.Monosingleton<Assets.Code.GameLogic.Net.Player>.Instance.SendToServer(new Assets.Code.GameLogic.Net.Packets.ClientEventPacket(ThingAction.Type.Eat, thing.ID));
                 }
             }
-            if (Null)
+            if (removeNulls)
             {
                 this.Thing._eater.thingsIn.RemoveAll(thing => thing == null);
             }

@@ -37,11 +37,11 @@ namespace Assets.Code
                 {
                     _scroll = 0.45f;
 
-                    foreach (var rren in GetComponentsInChildren<Renderer>())
+                    foreach (var rend in GetComponentsInChildren<Renderer>())
                     {
-                        if (rren is ParticleRenderer)
+                        if (rend is ParticleRenderer)
                             continue;
-                        rren.enabled = false;
+                        rend.enabled = false;
                     }
                     Camera.transform.parent = transform;
                     Camera.transform.localPosition = new Vector3(0, 0, 0);
@@ -54,9 +54,9 @@ namespace Assets.Code
                 {
                     CameraLookAtPoint = transform.position + transform.forward;
                     Camera.transform.parent = null;
-                    foreach (var rren in GetComponentsInChildren<Renderer>())
+                    foreach (var rend in GetComponentsInChildren<Renderer>())
                     {
-                        rren.enabled = true;
+                        rend.enabled = true;
                     }
                 }
             }
@@ -201,7 +201,7 @@ namespace Assets.Code
             }
             if (Player.Exists)
             {
-                var cl = new ClientPlayStatePacket()
+                var packet = new ClientPlayStatePacket()
                 {
                     IsSwimming = CurrentLivingEntity.IsSwimming,
                     IsSprinting = CurrentLivingEntity.IsSprinting,
@@ -209,7 +209,7 @@ namespace Assets.Code
                     Rotation = CurrentLivingEntity.transform.rotation.eulerAngles,
                 };
 
-                Player.Instance.SendToServer(cl);
+                Player.Instance.SendToServer(packet);
             }
 
             #endregion

@@ -67,17 +67,17 @@ namespace Assets.Code.Maps
 
 	    public void Add(Thing thing)
 	    {
-	        int lastfree = -1;
+	        int firstFree = -1;
 	        for (int i = 0; i < _things.Length; i++)
 	        {
 	            if (_things[i] == null)
 	            {
-	                lastfree = i;
+	                firstFree = i;
 	                break;
 	            }
 	        }
-	        thing.ID = lastfree;
-	        _things[lastfree] = thing;
+	        thing.ID = firstFree;
+	        _things[firstFree] = thing;
             if (OnAdd != null)
 	            OnAdd(thing);
 

@@ -15,12 +15,12 @@ namespace Assets.Code.GameLogic.Things.Actions
             {
                 if (this.crab.Damager.thingsIn.Count > 0)
                 {
-                    bool Null = false;
+                    bool removeNulls = false;
                     foreach (var thing in this.crab.Damager.thingsIn)
                     {
                         if (thing == null)
                         {
-                            Null = true;
+                            removeNulls = true;
                         }
                         else
                         {
@@ -28,7 +28,7 @@ namespace Assets.Code.GameLogic.Things.Actions
                             Damaged = true;
                         }
                     }
-                    if (Null)
+                    if (removeNulls)
                     {
                         this.crab.Damager.thingsIn.RemoveAll(thing => thing == null);
                     }
