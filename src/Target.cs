@@ -59,7 +59,7 @@ public class Target : MonoBehaviour
 		{
 			base.transform.LookAt(Monosingleton<InGameCamera>.Instance.transform);
 		}
-		if ((bool)Thing)
+		if (Thing)
 		{
 			base.transform.position = Thing.transform.position;
 			Sprite.transform.localEulerAngles += new Vector3(0f, 0f, 30f) * Time.deltaTime;
